@@ -1,5 +1,4 @@
 using UnityEngine;
-using Toolbox;
 using Assessmnets.Reaching;
 using System;
 using System.Text;

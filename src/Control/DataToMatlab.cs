@@ -1,5 +1,4 @@
 using UnityEngine;
-using Toolbox;
 using System.Text;
 using System;
 using Control.ROM;

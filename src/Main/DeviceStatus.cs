@@ -57,9 +57,9 @@ namespace Main
             Control.LocationPointer.deviceStatus = this;
             
             // Initialize states from the ConnectionMonitor to prevent race conditions on scene load
-            if (Control.ConnectionMonitor.Instance != null)
+            if (ConnectionMonitor.Instance != null)
             {
-                bool[] initialConnections = Control.ConnectionMonitor.Instance.IsSensorConnected;
+                bool[] initialConnections = ConnectionMonitor.Instance.IsSensorConnected;
                 if (initialConnections.Length >= 4)
                 {
                     for (int i = 0; i < 4; i++)
@@ -84,8 +84,8 @@ namespace Main
             int error = data.sensorError;
 
             // Current connection status as known by the ConnectionMonitor.
-            bool[] isCurrentlyConnected = (Control.ConnectionMonitor.Instance != null)
-                ? Control.ConnectionMonitor.Instance.IsSensorConnected
+            bool[] isCurrentlyConnected = (ConnectionMonitor.Instance != null)
+                ? ConnectionMonitor.Instance.IsSensorConnected
                 : new bool[4]; // Default to all false if monitor instance is missing
 
             // Update state and logic for each sensor

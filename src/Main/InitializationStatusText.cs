@@ -45,7 +45,7 @@ namespace Main
                     if (Control.LocationPointer.dataToMatlab.initializationStatus == 2f)
                     {
                         // Now that we know everything is on and calibrated, check the specific state
-                        if (Control.LocationPointer.dataToMatlab.selectedArm == Control.SelectedArm.Right)
+                        if (Control.LocationPointer.dataToMatlab.selectedArm == SelectedArm.Right)
                         {
                             _text.text = Device_Status_Initialized_Right.GetLocalizedString();
                             // The banner turns red only when the patient's recorded arm is
@@ -53,7 +53,7 @@ namespace Main
                             // one, shows gray.
                             _textBox.color = Control.LocationPointer.currentPatient.arm != "Left" ? new Color32(86, 96, 102, 255) : new Color32(186, 26, 26, 255);
                         }
-                        else if (Control.LocationPointer.dataToMatlab.selectedArm == Control.SelectedArm.Left)
+                        else if (Control.LocationPointer.dataToMatlab.selectedArm == SelectedArm.Left)
                         {
                             _text.text = Device_Status_Initialized_Left.GetLocalizedString();
                             _textBox.color = Control.LocationPointer.currentPatient.arm != "Right" ? new Color32(86, 96, 102, 255) : new Color32(186, 26, 26, 255);

@@ -72,5 +72,23 @@ namespace Assessmnets.Reaching
             }
             _stageName.SetEntry(nameKey);
         }
+
+        public void SetValues(ReachingEstimation estimation)
+        {
+            SetValue(_performanceValue, estimation.performance);
+            SetValue(_optimalityValue, estimation.optimality);
+            SetValue(_velocityValue, estimation.velocity);
+            SetValue(_deviationValue, estimation.deviation);
+            SetValue(_smoothnessValue, estimation.smoothness);
+            SetValue(_supportValue, estimation.support);
+            SetValue(_movementTimeValue, estimation.movementTime);
+            SetValue(_mqiValue, estimation.MQI);
+        }
+
+        private static void SetValue(LocalizeStringEvent valueText, float value)
+        {
+            valueText.StringReference.Arguments = new object[] { value };
+            valueText.RefreshString();
+        }
     }
 }

@@ -5,6 +5,7 @@ using Control.Multilanguage;
 using Main;
 using MathNet.Numerics;
 using MathNet.Numerics.IntegralTransforms;
+using Series = ChartUtil.Series;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;

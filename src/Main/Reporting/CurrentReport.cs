@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq; // For Any and other LINQ helpers
 using ChartUtil;
 using Control;
+using Control.Multilanguage;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using Main;
+using UnityEngine;
+
+namespace Control
+{
+    /// <summary>
+    /// Shows one menu panel at a time. menus is indexed by (int)MenusList and may hold null where
+    /// a menu has no panel. The menus passed through are remembered so that the back button can
+    /// return along them.
+    /// </summary>
+    public class MenuController : MonoBehaviour
+    {
+        [SerializeField] private List<GameObject> menus;
+        [SerializeField] private Camera menuCamera;
+
+        private readonly List<MenusList> _history = new List<MenusList>();
+        private MenusList _currentMenu = MenusList.Login;
+
+        void Awake()
+        {
+            LocationPointer.menuController = this;
+            for (int i = 0; i < menus.Count; i++)
+            {
+                if (menus[i] != null)
+                    menus[i].SetActive(i == (int)_currentMenu);
+            }
+        }
+
+        /// <summary>
+        /// Going to a menu already passed through goes back to it, so the history never loops.
+        /// </summary>
+        public void ButtonNextMenu(MenusList nextMenu)
+        {
+            int index = _history.IndexOf(nextMenu);
+            if (index >= 0)
+                _history.RemoveRange(index, _history.Count - index);
+            else
+                _history.Add(_currentMenu);
+            ShowMenu(nextMenu);
+        }
+
+        /// <summary>
+        /// true logs the clinician out, clears the current patient and the history and shows Login.
+        /// </summary>
+        public void ButtonPrevousMenu(bool resetSession)
+        {
+            if (resetSession)
+            {
+                DBManager.LogOut();
+                LocationPointer.currentPatient = null;
+                _history.Clear();
+                ShowMenu(MenusList.Login);
+                return;
+            }
+            if (_history.Count == 0)
+                return;
+            MenusList previous = _history[_history.Count - 1];
+            _history.RemoveAt(_history.Count - 1);
+            ShowMenu(previous);
+        }
+
+        public void EnableCamera(bool enable)
+        {
+            menuCamera.enabled = enable;
+        }
+
+        private void ShowMenu(MenusList menu)
+        {
+            SetMenuActive(_currentMenu, false);
+            _currentMenu = menu;
+            SetMenuActive(_currentMenu, true);
+        }
+
+        private void SetMenuActive(MenusList menu, bool active)
+        {
+            int index = (int)menu;
+            if (index >= 0 && index < menus.Count && menus[index] != null)
+                menus[index].SetActive(active);
+        }
+    }
+}
