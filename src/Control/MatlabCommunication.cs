@@ -222,28 +222,19 @@ namespace Control
         }
 
         /// <summary>
-        /// Flags are cleared first so woken loops stop. Abort raises ThreadAbortException inside
-        /// the thread, and the catch blocks there absorb it. Closing the receiving socket also ends
+        /// Flags are cleared first so woken loops stop. Closing the receiving socket also ends
         /// a pending ReceiveFrom with an exception.
         /// </summary>
         void OnApplicationQuit()
         {
             _isReceivingThreadRunning = false;
 
-            if (_UDPThreadReceive != null)
-            {
-                _UDPThreadReceive.Abort();
-            }
             if (_receivingSocket != null)
             {
                 _receivingSocket.Close();
             }
 
             _isSendingThreadRunning = false;
-            if (_UDPThreadSend != null)
-            {
-                _UDPThreadSend.Abort();
-            }
             if (_sendingSocket != null)
             {
                 _sendingSocket.Close();

@@ -6,8 +6,9 @@ namespace Control
 {
     /// <summary>
     /// Shows one menu panel at a time. menus is indexed by (int)MenusList and may hold null where
-    /// a menu has no panel. The menus passed through are remembered so that the back button can
-    /// return along them.
+    /// a menu has no panel. Each time a menu is shown a fresh copy of its panel is made under this
+    /// object and the previous copy is destroyed, so the panel's scripts fill it again in Start.
+    /// The menus passed through are remembered so that the back button can return along them.
     /// </summary>
     public class MenuController : MonoBehaviour
     {
@@ -16,15 +17,12 @@ namespace Control
 
         private readonly List<MenusList> _history = new List<MenusList>();
         private MenusList _currentMenu = MenusList.Login;
+        private GameObject _currentPanel;
 
         void Awake()
         {
             LocationPointer.menuController = this;
-            for (int i = 0; i < menus.Count; i++)
-            {
-                if (menus[i] != null)
-                    menus[i].SetActive(i == (int)_currentMenu);
-            }
+            ShowMenu(_currentMenu);
         }
 
         /// <summary>
@@ -67,16 +65,15 @@ namespace Control
 
         private void ShowMenu(MenusList menu)
         {
-            SetMenuActive(_currentMenu, false);
+            if (_currentPanel != null)
+                Destroy(_currentPanel);
             _currentMenu = menu;
-            SetMenuActive(_currentMenu, true);
-        }
-
-        private void SetMenuActive(MenusList menu, bool active)
-        {
             int index = (int)menu;
             if (index >= 0 && index < menus.Count && menus[index] != null)
-                menus[index].SetActive(active);
+            {
+                _currentPanel = Instantiate(menus[index], transform);
+                _currentPanel.name = menus[index].name;
+            }
         }
     }
 }
