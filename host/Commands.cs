@@ -183,6 +183,11 @@ namespace Host
             {
                 line.Append(button.interactable ? "  [button]" : "  [button off]");
             }
+            if (go.GetComponent<Image>() is Image image && (image.sprite != null || !image.enabled || !image.color.Equals(Color.white)))
+            {
+                var c = image.color;
+                line.Append($"  image={image.sprite?.name ?? "-"} rgb({c.r * 255:0},{c.g * 255:0},{c.b * 255:0}){(image.enabled ? "" : " off")}");
+            }
             Console.WriteLine(line);
             foreach (Transform child in go.transform)
             {

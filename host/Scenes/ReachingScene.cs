@@ -20,6 +20,8 @@ namespace Host
         public const float Radius = 4f;
 
         static readonly string[] Directions = { "North", "NorthEast", "East", "SouthEast", "South", "SouthWest", "West", "NorthWest" };
+        static readonly string[] Stages = { "BimanualPad", "UnimanualPad", "BimanualVertical", "UnimanualVertical" };
+        static readonly string[] StageKeys = { "Bimeo_Mode_Bimanual_Pad", "Bimeo_Mode_Unimanual_Pad", "Bimeo_Mode_Bimanual_Vertical", "Bimeo_Mode_Unimanual_Vertical" };
         static readonly string[] Parameters = { "Performance", "Optimality", "Velocity", "Deviation", "Smoothness", "Support", "MovementTime", "MQI" };
         static readonly string[] ValueFields = { "_performanceValue", "_optimalityValue", "_velocityValue", "_deviationValue",
             "_smoothnessValue", "_supportValue", "_movementTimeValue", "_mqiValue" };
@@ -54,13 +56,12 @@ namespace Host
             canvas.AddComponent<GameOverlaySensorStatus>();
             var card = Card("ParametersCard", canvas, "Bimeo_Mode_Bimanual_Pad");
             var displays = new GameObject[4];
-            string[] displayNames = { "BimanualPad", "UnimanualPad", "BimanualVertical", "UnimanualVertical" };
             var rom = RangeOfMotion(canvas);
             var finalResult = Obj("FinalResult", canvas, false);
             var finalCards = new List<ParametersCard>();
             for (int i = 0; i < 4; i++)
             {
-                finalCards.Add(Card(displayNames[i] + "Card", finalResult, ModeKey(displayNames[i])));
+                finalCards.Add(Card(Stages[i] + "Card", finalResult, StageKeys[i]));
             }
             var popup = Obj("SavePopup", canvas, false);
             Text("Message", popup, "Save now? The remaining stages will not be run.");
@@ -76,8 +77,8 @@ namespace Host
 
             for (int i = 0; i < 4; i++)
             {
-                displays[i] = Obj(displayNames[i], canvas, false);
-                Localized("Title", displays[i], ModeKey(displayNames[i]));
+                displays[i] = Obj(Stages[i], canvas, false);
+                Localized("Title", displays[i], StageKeys[i]);
                 Button("Next", displays[i], reaching, nameof(ReachingController.ButtonShowROM));
             }
             var armImage = Image("ArmImage", displays[3]).gameObject;
@@ -95,17 +96,6 @@ namespace Host
             Button("SaveButton", finalResult, reaching, nameof(ReachingController.ButtonStartSavingAssessment));
             Button("SaveButton", popup, reaching, nameof(ReachingController.ButtonSaveAssessment));
             Button("CancelButton", popup, reaching, nameof(ReachingController.ButtonClosePopup));
-        }
-
-        static string ModeKey(string stage)
-        {
-            return stage switch
-            {
-                "BimanualPad" => "Bimeo_Mode_Bimanual_Pad",
-                "UnimanualPad" => "Bimeo_Mode_Unimanual_Pad",
-                "BimanualVertical" => "Bimeo_Mode_Bimanual_Vertical",
-                _ => "Bimeo_Mode_Unimanual_Vertical",
-            };
         }
 
         /// <summary>A text whose content comes from a table entry, as a LocalizeStringEvent wired to the label.</summary>
