@@ -85,8 +85,13 @@ namespace Main.Reporting
 
         public void SelectReport(List<Report> currentReports)
         {
-            // The game path uses _chart, so the parent of the assessment clones is hidden.
+            // The game path uses _chart, so the parent of the assessment clones and the assessment
+            // selectors are hidden, and the game-score selectors shown again.
             _oldGraph.gameObject.SetActive(false);
+            ReachingModesDropdown.gameObject.SetActive(false);
+            TremorDatesDropdown.gameObject.SetActive(false);
+            BimeoDropdown.gameObject.SetActive(true);
+            DifficultyDropdown.gameObject.SetActive(true);
 
             _currentReports = currentReports;
             CheckPlayedModes();
@@ -95,8 +100,12 @@ namespace Main.Reporting
         public void SelectReport(List<AssessmentReport> currentReports)
         {
             _chart.gameObject.SetActive(false);
-            // The list must not be empty. Any type other than reaching or tremor only hides _chart
-            // and leaves all other state unchanged.
+            // The assessment clones' parent is shown again; each view below shows its own selector.
+            _oldGraph.gameObject.SetActive(true);
+            ReachingModesDropdown.gameObject.SetActive(false);
+            TremorDatesDropdown.gameObject.SetActive(false);
+            // The list must not be empty. Any type other than reaching or tremor changes only the
+            // visibility above and leaves all other state unchanged.
             switch (currentReports[0].type)
             {
                 case ReportTypeEnum.reaching:
@@ -239,14 +248,14 @@ namespace Main.Reporting
                  return;
             }
 
-            // Prepare the data: reverse for chronological order, difficulty list for logic
-            List<int> reportScores = _currentReports[bimeoModeIndex].score.AsEnumerable().Reverse().ToList();
+            // Prepare the data: sessions arrive oldest first (chronological order), difficulty list for logic
+            List<int> reportScores = _currentReports[bimeoModeIndex].score.ToList();
             // score, difficulty and entryDate must have equal lengths, because one index i reads
             // all three.
-            List<int> reportDifficulties = _currentReports[bimeoModeIndex].difficulty.AsEnumerable().Reverse().ToList();
+            List<int> reportDifficulties = _currentReports[bimeoModeIndex].difficulty.ToList();
             // Each entryDate needs at least 10 characters, or Substring throws. Characters 5 to 9
             // are the month and day of a "yyyy-MM-dd" prefix.
-            List<string> reportDates = _currentReports[bimeoModeIndex].entryDate.AsEnumerable().Reverse()
+            List<string> reportDates = _currentReports[bimeoModeIndex].entryDate
                 .Select(d => d.Substring(5, 5)).ToList(); // "MM-dd"
 
             // Both branches below replace this.
@@ -459,8 +468,8 @@ namespace Main.Reporting
             // Slot order must match chartSeriesNames below.
             for (int i = 0; i < 4; ++i) dataForCharts.Add(new List<Data>());
 
-            // Order sessions chronologically (oldest to newest)
-            List<List<float>> reversedScoresReaching = report.scoresReaching.AsEnumerable().Reverse().ToList();
+            // Sessions arrive in chronological order (oldest to newest)
+            List<List<float>> reversedScoresReaching = report.scoresReaching.ToList();
 
             for (int sessionIdx = 0; sessionIdx < reversedScoresReaching.Count; sessionIdx++)
             {
@@ -512,7 +521,7 @@ namespace Main.Reporting
             chartSeriesNames.Add(LocalizationSettings.StringDatabase.GetLocalizedString("BimeoLanguagesTable", "Bimeo_Mode_Unimanual_Vertical", LocalizationSettings.SelectedLocale));
 
             // Overall category names (session dates)
-            List<string> categories = report.entryDate.AsEnumerable().Reverse().ToList(); 
+            List<string> categories = report.entryDate.ToList(); 
 
             for (int i = 0; i < 4; i++) // For each chart (BiPad, UniPad, BiVert, UniVert)
             {
@@ -601,8 +610,7 @@ namespace Main.Reporting
                     // i.
                     for(int dpIdx = 0; dpIdx < dataForCharts[i].Count; dpIdx++)
                     {
-                        // x holds the index into the reversed session list, which is also the
-                        // index into the reversed dates.
+                        // x holds the session index, which is also the index into the dates.
                         int sessionIdx = (int)dataForCharts[i][dpIdx].x;
                         if(sessionIdx < categories.Count)
                         {

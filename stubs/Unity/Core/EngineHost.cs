@@ -164,15 +164,28 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
+        /// <summary>Path of names from a root; a segment "name[i]" picks the i-th (from 0) object of that name there.</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Split('/');
-            var found = Roots().Find(r => r.name == parts[0]);
+            var found = Pick(Roots(), parts[0]);
             for (int i = 1; i < parts.Length && found is not null; i++)
             {
-                found = found.transform.Find(parts[i])?.gameObject;
+                found = Pick(found.transform.children.ConvertAll(c => c.gameObject), parts[i]);
             }
             return found;
+        }
+
+        private static GameObject Pick(List<GameObject> candidates, string segment)
+        {
+            int open = segment.LastIndexOf('[');
+            if (!segment.EndsWith(']') || open < 1 || !int.TryParse(segment[(open + 1)..^1], out int index))
+            {
+                index = 0;
+                open = segment.Length;
+            }
+            var named = candidates.FindAll(go => go.name == segment[..open]);
+            return index >= 0 && index < named.Count ? named[index] : null;
         }
 
         public static List<GameObject> Roots() => Objects.FindAll(go => !go.isPrefab && go.transform.parent is null);
@@ -217,6 +230,10 @@ namespace UnityEngine
             Collect(go, changed, true);
             foreach (var obj in changed)
             {
+                if (was && !obj.activeInHierarchy)
+                {
+                    DropContacts(obj);
+                }
                 foreach (var mb in Scripts(obj))
                 {
                     if (obj.activeInHierarchy == was)
@@ -627,6 +644,20 @@ namespace UnityEngine
                     SendTrigger(pair.a.go, "OnTriggerEnter2D", pair.b);
                     SendTrigger(pair.b.go, "OnTriggerEnter2D", pair.a);
                 }
+            }
+        }
+
+        /// <summary>
+        /// A deactivated object leaves its contacts at once (exit sent), as in the engine's physics, so an object
+        /// shown again in the same frame starts a new contact.
+        /// </summary>
+        private static void DropContacts(GameObject go)
+        {
+            foreach (var pair in Contacts.FindAll(p => ReferenceEquals(p.a.go, go) || ReferenceEquals(p.b.go, go)))
+            {
+                Contacts.RemoveAll(p => Same(p, pair));
+                SendTrigger(pair.a.go, "OnTriggerExit2D", pair.b);
+                SendTrigger(pair.b.go, "OnTriggerExit2D", pair.a);
             }
         }
 
