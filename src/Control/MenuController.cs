@@ -74,6 +74,10 @@ namespace Control
                 _currentPanel = Instantiate(menus[index], transform);
                 _currentPanel.name = menus[index].name;
             }
+            else
+            {
+                Debug.LogWarning("MenuController: no panel for " + menu);
+            }
         }
     }
 }

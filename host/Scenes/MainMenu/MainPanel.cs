@@ -24,9 +24,13 @@ namespace Host
                 ("notes", Text("Notes", info)));
 
             var navigation = Obj("Navigation", panel);
-            NavButton("Initialize", navigation, MenusList.InitializationHand);
-            NavButton("Assessments", navigation, MenusList.Assessments);
-            NavButton("Reports", navigation, MenusList.Report);
+            // The controllers sit on the canvas, which outlives each copy of this panel, so the 1 s debounce holds
+            // across menus. TherapyPrograms has no panel here; offline, ButtonController sends it to TherapyScenarios.
+            foreach (var (name, next) in new[] { ("Initialize", MenusList.InitializationHand), ("Assessments", MenusList.Assessments),
+                ("Reports", MenusList.Report), ("TherapyPrograms", MenusList.TherapyPrograms) })
+            {
+                Button(name, navigation, Add<ButtonController>(canvas, ("nextMenu", next)), nameof(ButtonController.NextMenu));
+            }
             BackButton(navigation, "ChangePatient");
 
             var cards = Obj("Cards", panel);
