@@ -48,8 +48,9 @@ namespace Control
                 // Background threads do not keep the process alive when the application exits.
                 _UDPThreadReceive.IsBackground = true;
 
-                _UDPThreadReceive.Start();
+                // The flag is set before the thread starts, or its loop could see false and end at once.
                 _isReceivingThreadRunning = true;
+                _UDPThreadReceive.Start();
             }
             catch (Exception e)
             {
@@ -60,8 +61,8 @@ namespace Control
             {
                 _UDPThreadSend = new Thread(StartSend);
                 _UDPThreadSend.IsBackground = true;
-                _UDPThreadSend.Start();
                 _isSendingThreadRunning = true;
+                _UDPThreadSend.Start();
             }
             catch (Exception e)
             {
@@ -112,7 +113,8 @@ namespace Control
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError(e);
+                    // A socket closed by OnApplicationQuit ends the pending call; that is not logged.
+                    if (_isReceivingThreadRunning) Debug.LogError(e);
                 }
             }
             catch (ThreadAbortException)
@@ -166,7 +168,8 @@ namespace Control
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError(e);
+                    // A socket closed by OnApplicationQuit ends the pending call; that is not logged.
+                    if (_isReceivingThreadRunning) Debug.LogError(e);
                 }
             }
             if (_receivingSocket != null)
@@ -201,7 +204,8 @@ namespace Control
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError(e);
+                    // A socket closed by OnApplicationQuit ends the pending call; that is not logged.
+                    if (_isSendingThreadRunning) Debug.LogError(e);
                 }
 
             }

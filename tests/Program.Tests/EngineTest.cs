@@ -41,6 +41,7 @@ namespace Tests
 
         public virtual void Dispose()
         {
+            EngineHost.Quit();
             EngineHost.Reset();
             _server?.Dispose();
             Directory.Delete(DataPath, true);
