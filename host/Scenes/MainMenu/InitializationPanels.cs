@@ -20,7 +20,7 @@ namespace Host
                 ("rightArm", new VideoClip { name = "RightArmInitialization" }),
                 ("videoPlayer", Obj("Video", panel).AddComponent<VideoPlayer>()),
                 ("dontShowToggle", dontShow));
-            NavButton("Next", panel, MenusList.InitializationMaster);
+            NavButton("Next", panel, canvas, MenusList.InitializationMaster);
             BackButton(panel);
             return panel;
         }

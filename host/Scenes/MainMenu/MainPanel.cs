@@ -24,13 +24,11 @@ namespace Host
                 ("notes", Text("Notes", info)));
 
             var navigation = Obj("Navigation", panel);
-            // The controllers sit on the canvas, which outlives each copy of this panel, so the 1 s debounce holds
-            // across menus. TherapyPrograms has no panel here; offline, ButtonController sends it to TherapyScenarios.
-            foreach (var (name, next) in new[] { ("Initialize", MenusList.InitializationHand), ("Assessments", MenusList.Assessments),
-                ("Reports", MenusList.Report), ("TherapyPrograms", MenusList.TherapyPrograms) })
-            {
-                Button(name, navigation, Add<ButtonController>(canvas, ("nextMenu", next)), nameof(ButtonController.NextMenu));
-            }
+            NavButton("Initialize", navigation, canvas, MenusList.InitializationHand);
+            NavButton("Assessments", navigation, canvas, MenusList.Assessments);
+            NavButton("Reports", navigation, canvas, MenusList.Report);
+            // No panel here; offline, ButtonController sends it to TherapyScenarios.
+            NavButton("TherapyPrograms", navigation, canvas, MenusList.TherapyPrograms);
             BackButton(navigation, "ChangePatient");
 
             var cards = Obj("Cards", panel);

@@ -45,20 +45,13 @@ namespace Host
         }
 
         /// <summary>
-        /// A button that opens the given menu through a ButtonController kept on the canvas root, which stays
-        /// active while the button's panel is hidden (its 1 s debounce runs as a coroutine).
+        /// A button that opens the given menu through a ButtonController kept on the canvas, which outlives each
+        /// copy of the button's panel, so its 1 s debounce holds across menus.
         /// </summary>
-        public static Button NavButton(string name, GameObject parent, MenusList next)
+        public static Button NavButton(string name, GameObject parent, GameObject canvas, MenusList next)
         {
-            var button = Button(name, parent);
-            var root = parent.transform;
-            while (root.parent != null)
-            {
-                root = root.parent;
-            }
-            var controller = Add<ButtonController>(root.gameObject, ("nextMenu", next));
-            button.onClick.AddPersistentListener(controller, nameof(ButtonController.NextMenu));
-            return button;
+            var controller = Add<ButtonController>(canvas, ("nextMenu", next));
+            return Button(name, parent, controller, nameof(ButtonController.NextMenu));
         }
 
         /// <summary>A button with a ButtonController that goes back one menu, keeping the session.</summary>

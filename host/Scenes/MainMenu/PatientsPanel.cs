@@ -24,7 +24,7 @@ namespace Host
                 ("verticalPatientsLayout", Obj("PatientsLayout", panel)),
                 ("searchField", search),
                 ("loading", Text("Loading", panel, "Loading").gameObject));
-            NavButton("AddClinician", panel, MenusList.Register);
+            NavButton("AddClinician", panel, canvas, MenusList.Register);
             return panel;
         }
 
