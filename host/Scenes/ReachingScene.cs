@@ -70,9 +70,6 @@ namespace Host
                 ("_rangeOfMotionSetter", rom), ("_parametersCard", card), ("_player", player), ("_targetPrefab", Target()),
                 ("_centerObject", center), ("_placeHolders", placeHolders), ("_finalParametersList", finalCards),
                 ("_finalResult", finalResult), ("_popup", popup), ("_audioListener", listener));
-            // One trial per stage: CenterScript deactivates the centre right after CenterReached, so a second
-            // sequence started from there would never see the centre again.
-            Set(reaching, ("_bimanualPadTrials", 1), ("_unimanualPadTrials", 1), ("_bimanualVerticalTrials", 1), ("_unimanualVerticalTrials", 1));
             Add<CenterScript>(center, ("_parentScript", reaching), ("_hitSource", center.AddComponent<AudioSource>()));
 
             for (int i = 0; i < 4; i++)

@@ -20,13 +20,13 @@ namespace Assessmnets.Reaching
 		{
 			GetComponent<SpriteRenderer>().enabled = false;
 			_hitSource.Play();
-			// The sprite hides and the hit sound plays for one second before the parent is told
-			// and the object deactivates.
+			// The sprite hides and the hit sound plays for one second. The object deactivates
+			// before the parent is told, so the parent can show it again for a new sequence.
 			yield return new WaitForSeconds(1);
 			
-			_parentScript.CenterReached();
 			gameObject.SetActive(false);
 			GetComponent<SpriteRenderer>().enabled = true;
+			_parentScript.CenterReached();
 		}
 
 		/// <summary>
