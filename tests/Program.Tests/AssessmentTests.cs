@@ -194,12 +194,7 @@ namespace Tests
         /// <summary>Boots, logs in, picks the first patient and opens the Assessments panel.</summary>
         BackendServer OpenAssessments()
         {
-            var server = StartServer();
-            Boot();
-            LogIn();
-            const string patient = "Canvas/Patients/PatientsLayout/PatientColumn(Clone)/PatientButton(Clone)";
-            Assert.True(WaitFor(() => EngineHost.Find(patient) != null));
-            Do("click " + patient);
+            var server = OpenPatient();
             Run(1.1f);
             Do("click Canvas/Main/Navigation/Assessments");
             Run(0.2f);

@@ -21,7 +21,7 @@ namespace Tests
         [Fact]
         public void SensorIconsAndBannerFollowTheSensors()
         {
-            OpenMain();
+            OpenPatient();
             Assert.Equal(("NoSignal", false), Icons("Master"));
             Assert.Equal("Device off", TextOf("Canvas/Main/InitializationStatus/Text"));
             Assert.Equal(Red, Banner());
@@ -86,7 +86,7 @@ namespace Tests
         [Fact]
         public void InitializationShowsTheArmVideoSavesTheToggleAndInitializes()
         {
-            OpenMain();
+            OpenPatient();
             Store();
             Run(1.1f);
             LocationPointer.dataToMatlab.selectedArm = SelectedArm.Left;
@@ -134,16 +134,6 @@ namespace Tests
 
         private static Color Banner() => EngineHost.Find("Canvas/Main/InitializationStatus").GetComponent<Image>().color;
 
-        private void OpenMain()
-        {
-            StartServer();
-            Boot();
-            LogIn();
-            const string patient = "Canvas/Patients/PatientsLayout/PatientColumn(Clone)/PatientButton(Clone)";
-            Assert.True(WaitFor(() => EngineHost.Find(patient) != null));
-            Do("click " + patient);
-            Assert.True(WaitFor(() => EngineHost.Find("Canvas/Main/DeviceStatus") != null));
-        }
     }
 
     [CollectionDefinition("DeviceLink", DisableParallelization = true)]

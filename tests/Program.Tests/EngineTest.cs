@@ -94,6 +94,24 @@ namespace Tests
             return go.GetComponent<TMPro.TMP_Text>()?.text;
         }
 
+        /// <summary>Starts the backend, boots, logs in and opens the Main panel of the patient at that place in the list (columns of three).</summary>
+        protected BackendServer OpenPatient(int patient = 0)
+        {
+            var server = StartServer();
+            Boot();
+            LogIn();
+            SelectPatient(patient);
+            return server;
+        }
+
+        protected static void SelectPatient(int patient)
+        {
+            string button = $"Canvas/Patients/PatientsLayout/PatientColumn(Clone)[{patient / 3}]/PatientButton(Clone)[{patient % 3}]";
+            Assert.True(WaitFor(() => EngineHost.Find(button) != null));
+            Do("click " + button);
+            Assert.True(WaitFor(() => EngineHost.Find("Canvas/Main") != null));
+        }
+
         /// <summary>Logs in through the Login panel and waits for the Patients panel.</summary>
         protected static void LogIn(string username = "anna.novak", string password = "anna1234")
         {

@@ -188,9 +188,7 @@ namespace Tests
             {
                 LogIn();
             }
-            string button = $"Canvas/Patients/PatientsLayout/PatientColumn(Clone)[{patient / 3}]/PatientButton(Clone)[{patient % 3}]";
-            Assert.True(WaitFor(() => EngineHost.Find(button) != null));
-            Do("click " + button);
+            SelectPatient(patient);
             Run(1f);
             Do("click Canvas/Main/Navigation/Reports");
             Assert.True(WaitFor(() => EngineHost.Find(Panel + "Loading")?.activeSelf == false));

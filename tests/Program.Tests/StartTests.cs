@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void SettingsAndStatusCardsGrowWithTheButtonOff()
         {
-            OpenMain();
+            OpenPatient();
             var settings = EngineHost.Find("Canvas/Main/Cards/SettingsButton").GetComponent<Button>();
             Do("click Canvas/Main/Cards/SettingsButton");
             var card = EngineHost.Find("Canvas/Main/SettingsCard(Clone)").transform;
@@ -77,16 +77,5 @@ namespace Tests
             Assert.False(clear.activeSelf);
         }
 
-        /// <summary>Logs in and opens the Main panel for the first patient.</summary>
-        private void OpenMain()
-        {
-            StartServer();
-            Boot();
-            LogIn();
-            const string patient = "Canvas/Patients/PatientsLayout/PatientColumn(Clone)/PatientButton(Clone)";
-            Assert.True(WaitFor(() => EngineHost.Find(patient) != null));
-            Do("click " + patient);
-            Assert.True(WaitFor(() => EngineHost.Find("Canvas/Main/Cards") != null));
-        }
     }
 }
