@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Host
@@ -94,11 +93,6 @@ namespace Host
         public static Sprite Sprite(string name)
         {
             return new Sprite { name = name };
-        }
-
-        public static void OnClick(Button button, UnityAction action)
-        {
-            button.onClick.AddListener(action);
         }
     }
 }

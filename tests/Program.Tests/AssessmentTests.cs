@@ -211,7 +211,7 @@ namespace Tests
         }
 
         /// <summary>"name|mode|icon" of each card shown.</summary>
-        static List<string> Cards() => EngineHost.Find(Layout).transform.Cast<Transform>().SelectMany(column => column.Cast<Transform>())
+        static List<string> Cards() => GridEntries(Layout)
             .Select(c => $"{Label(c, "Name")}|{Label(c, "Mode")}|{c.Find("Icon").GetComponent<RawImage>().texture.name}").ToList();
 
         static string Label(Transform card, string child) => card.Find(child).GetComponent<TMP_Text>().text;

@@ -103,9 +103,9 @@ namespace Tests
             Assert.Equal(new[] { 3, 2 }, new[] { columns.GetChild(0).childCount, columns.GetChild(1).childCount });
 
             Do("type Canvas/Patients/Search RO");
-            Assert.Equal(new[] { "Ivan Petrov", "Elena Rossi" }, Names());
+            Assert.Equal(new[] { "Ivan Petrov", "Elena Rossi" }, GridLabels(Layout, "Name"));
             Do("type Canvas/Patients/Search xyz");
-            Assert.Empty(Names());
+            Assert.Empty(GridLabels(Layout, "Name"));
             Assert.False(Find("Canvas/Patients/NoPatients").activeSelf);
             Do("type Canvas/Patients/Search luka");
             Do("click " + Layout + "/PatientColumn(Clone)/PatientButton(Clone)");
@@ -117,7 +117,7 @@ namespace Tests
             Do("click " + Overview + "/LogOut");
             LogIn("petra.zorn", "petra1234");
             Assert.True(WaitFor(() => Find("Canvas/Patients/NoPatients").activeSelf));
-            Assert.Empty(Names());
+            Assert.Empty(GridLabels(Layout, "Name"));
         }
 
         [Fact]
@@ -256,19 +256,6 @@ namespace Tests
         }
 
         private static GameObject Find(string path) => EngineHost.Find(path);
-
-        private static List<string> Names()
-        {
-            var names = new List<string>();
-            foreach (Transform column in Find(Layout).transform)
-            {
-                foreach (Transform button in column)
-                {
-                    names.Add(button.Find("Name").GetComponent<TMPro.TMP_Text>().text);
-                }
-            }
-            return names;
-        }
 
         private static string[] InfoTexts()
         {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -85,6 +87,18 @@ namespace Tests
                 EngineHost.Frame(1f / 60f);
             }
             return true;
+        }
+
+        /// <summary>The entries of a list grid (columns of entries), column by column.</summary>
+        protected static IEnumerable<Transform> GridEntries(string layout)
+        {
+            return EngineHost.Find(layout).transform.Cast<Transform>().SelectMany(column => column.Cast<Transform>());
+        }
+
+        /// <summary>The text of the named child of every entry of a list grid.</summary>
+        protected static List<string> GridLabels(string layout, string label)
+        {
+            return GridEntries(layout).Select(entry => entry.Find(label).GetComponent<TMPro.TMP_Text>().text).ToList();
         }
 
         protected static string TextOf(string path)

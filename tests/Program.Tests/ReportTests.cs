@@ -21,7 +21,8 @@ namespace Tests
     {
         private const string Panel = "Canvas/Report/";
         private const string View = Panel + "CurrentReport/";
-        private const string Buttons = Panel + "ReportsLayout/ReportColumn(Clone)/ReportButton(Clone)";
+        private const string Layout = Panel + "ReportsLayout";
+        private const string Buttons = Layout + "/ReportColumn(Clone)/ReportButton(Clone)";
 
         private readonly string _home = Environment.GetEnvironmentVariable("HOME");
 
@@ -39,20 +40,20 @@ namespace Tests
             Upload("2", "1", "2025-01-11 10:00:00", Reaching(E(1), E(2), E(3), E(4)));
             Upload("2", "3", "2025-02-03 10:00:00", Tremor(1));
             OpenReports(1);
-            Assert.Equal(new[] { "Snowball", "Whack-a-Mole", "Fruit Picker" }, Labels("Name"));
-            Assert.Equal(new[] { "24 Jan 2025", "14 Feb 2025", "07 Feb 2025" }, Labels("LastEntry"));
+            Assert.Equal(new[] { "Snowball", "Whack-a-Mole", "Fruit Picker" }, GridLabels(Layout, "Name"));
+            Assert.Equal(new[] { "24 Jan 2025", "14 Feb 2025", "07 Feb 2025" }, GridLabels(Layout, "LastEntry"));
 
             Do("select " + Panel + "Mode 1");
-            Assert.True(WaitFor(() => Labels("Name").Count == 2));
-            Assert.Equal(new[] { "Reaching", "Tremor" }, Labels("Name"));
-            Assert.Equal(new[] { "11 Jan 2025", "03 Feb 2025" }, Labels("LastEntry"));
+            Assert.True(WaitFor(() => GridLabels(Layout, "Name").Count == 2));
+            Assert.Equal(new[] { "Reaching", "Tremor" }, GridLabels(Layout, "Name"));
+            Assert.Equal(new[] { "11 Jan 2025", "03 Feb 2025" }, GridLabels(Layout, "LastEntry"));
 
             Do("click " + Panel + "Back");
             Run(1f);
             Do("click Canvas/Main/Navigation/Reports");
             Assert.True(WaitFor(() => EngineHost.Find(Panel + "Loading")?.activeSelf == false));
             Assert.Equal(1, EngineHost.Find(Panel + "Mode").GetComponent<TMP_Dropdown>().value);
-            Assert.Equal(new[] { "Reaching", "Tremor" }, Labels("Name"));
+            Assert.Equal(new[] { "Reaching", "Tremor" }, GridLabels(Layout, "Name"));
         }
 
         [Fact]
@@ -65,17 +66,17 @@ namespace Tests
             PostRaw("1", "2025-03-02 11:00:00", "not-a-result");
             OpenReports(0);
             Do("select " + Panel + "Mode 1");
-            Assert.True(WaitFor(() => Labels("Name").Count == 1));
-            Assert.Equal(new[] { "Tremor" }, Labels("Name"));
-            Assert.Equal(new[] { "12 Jan 2025" }, Labels("LastEntry"));
+            Assert.True(WaitFor(() => GridLabels(Layout, "Name").Count == 1));
+            Assert.Equal(new[] { "Tremor" }, GridLabels(Layout, "Name"));
+            Assert.Equal(new[] { "12 Jan 2025" }, GridLabels(Layout, "LastEntry"));
 
             Do("click " + Panel + "Back");
             Do("click Canvas/Main/Navigation/ChangePatient");
             OpenReports(4);
-            Assert.Empty(Labels("Name"));
+            Assert.Empty(GridLabels(Layout, "Name"));
             Do("select " + Panel + "Mode 0");
             Assert.True(WaitFor(() => EngineHost.Find(Panel + "Loading")?.activeSelf == false));
-            Assert.Empty(Labels("Name"));
+            Assert.Empty(GridLabels(Layout, "Name"));
         }
 
         [Fact]
@@ -100,7 +101,7 @@ namespace Tests
             Assert.Equal(1f, EngineHost.Find(View + "ChartView").GetComponent<ScrollRect>().horizontalNormalizedPosition);
 
             Do("select " + Panel + "Mode 1");
-            Assert.True(WaitFor(() => Labels("Name").Count == 2));
+            Assert.True(WaitFor(() => GridLabels(Layout, "Name").Count == 2));
             Do("click " + Buttons);
             var graphs = EngineHost.Find(View + "Graphs").transform;
             Assert.Equal(4, graphs.childCount);
@@ -226,10 +227,6 @@ namespace Tests
 
         /// <summary>Points HOME, and so the desktop folder, at the test folder.</summary>
         private void UseHome() => Environment.SetEnvironmentVariable("HOME", DataPath);
-
-        /// <summary>The given label of every report button, column by column.</summary>
-        private static List<string> Labels(string label) => EngineHost.Find(Panel + "ReportsLayout").transform.Cast<Transform>()
-            .SelectMany(column => column.Cast<Transform>()).Select(button => button.Find(label).GetComponent<TMP_Text>().text).ToList();
 
         private static IEnumerable<string> Options(string path) =>
             EngineHost.Find(path).GetComponent<TMP_Dropdown>().options.Select(o => o.text);
