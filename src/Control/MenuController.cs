@@ -9,6 +9,7 @@ namespace Control
     /// a menu has no panel. Each time a menu is shown a fresh copy of its panel is made under this
     /// object and the previous copy is destroyed, so the panel's scripts fill it again in Start.
     /// The menus passed through are remembered so that the back button can return along them.
+    /// Asking for a menu without a panel logs a warning and keeps the current panel, menu and history.
     /// </summary>
     public class MenuController : MonoBehaviour
     {
@@ -31,11 +32,13 @@ namespace Control
         public void ButtonNextMenu(MenusList nextMenu)
         {
             int index = _history.IndexOf(nextMenu);
+            MenusList current = _currentMenu;
+            if (!ShowMenu(nextMenu))
+                return;
             if (index >= 0)
                 _history.RemoveRange(index, _history.Count - index);
             else
-                _history.Add(_currentMenu);
-            ShowMenu(nextMenu);
+                _history.Add(current);
         }
 
         /// <summary>
@@ -63,21 +66,20 @@ namespace Control
             menuCamera.enabled = enable;
         }
 
-        private void ShowMenu(MenusList menu)
+        private bool ShowMenu(MenusList menu)
         {
+            int index = (int)menu;
+            if (index < 0 || index >= menus.Count || menus[index] == null)
+            {
+                Debug.LogWarning("MenuController: no panel for " + menu);
+                return false;
+            }
             if (_currentPanel != null)
                 Destroy(_currentPanel);
             _currentMenu = menu;
-            int index = (int)menu;
-            if (index >= 0 && index < menus.Count && menus[index] != null)
-            {
-                _currentPanel = Instantiate(menus[index], transform);
-                _currentPanel.name = menus[index].name;
-            }
-            else
-            {
-                Debug.LogWarning("MenuController: no panel for " + menu);
-            }
+            _currentPanel = Instantiate(menus[index], transform);
+            _currentPanel.name = menus[index].name;
+            return true;
         }
     }
 }

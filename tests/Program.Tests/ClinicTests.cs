@@ -164,6 +164,7 @@ namespace Tests
             SelectPatient("Ivan");
             DBManager.IsOfflineModeActive = true;
             Assert.Contains("no panel for TherapyScenarios", CaptureLog(() => Do("click " + Nav + "TherapyPrograms")));
+            Assert.NotNull(Find("Canvas/Main"));
         }
 
         [Fact]
