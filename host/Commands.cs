@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Text;
+using ChartUtil;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -189,10 +191,43 @@ namespace Host
                 line.Append($"  image={image.sprite?.name ?? "-"} rgb({c.r * 255:0},{c.g * 255:0},{c.b * 255:0}){(image.enabled ? "" : " off")}");
             }
             Console.WriteLine(line);
+            if (go.GetComponent<ChartData>() is ChartData chart)
+            {
+                ShowChart(chart, go.GetComponent<ChartOptions>());
+            }
             foreach (Transform child in go.transform)
             {
                 Show(child.gameObject, path + "/" + child.name);
             }
+        }
+
+        /// <summary>Prints a chart's titles, categories and shown series; a point shows its x where no category names it.</summary>
+        static void ShowChart(ChartData chart, ChartOptions options)
+        {
+            if (options != null)
+            {
+                foreach (var (name, title) in new[] { ("title", options.title.mainTitle), ("x", options.xAxis.title), ("y", options.yAxis.title) })
+                {
+                    if (!string.IsNullOrEmpty(title))
+                    {
+                        Console.WriteLine($"    {name}: \"{title}\"");
+                    }
+                }
+            }
+            if (chart.categories.Count > 0)
+            {
+                Console.WriteLine("    categories: " + string.Join(", ", chart.categories));
+            }
+            foreach (var series in chart.series.Where(s => s.show))
+            {
+                var points = series.data.Select((d, i) => i < chart.categories.Count ? Number(d.value) : Number(d.x) + ":" + Number(d.value));
+                Console.WriteLine($"    series \"{series.name}\": " + string.Join(", ", points));
+            }
+        }
+
+        static string Number(float value)
+        {
+            return value.ToString("0.###", CultureInfo.InvariantCulture);
         }
     }
 }
