@@ -159,8 +159,9 @@ namespace Control
         {
             if (deviceMode == DeviceMode.JointMode)
             {
-                // Reads hundredths, so "2864" gives 28.64. The value stays in degrees.
-                return float.Parse(rom) / 100;
+                // Reads hundredths of a degree back into radians, so "2864" gives 0.4999, as
+                // RomToInt wrote it.
+                return float.Parse(rom) / 100 * Mathf.Deg2Rad;
             }
             else
             {

@@ -82,8 +82,9 @@ namespace Tests
 
             Assert.Equal(3, result.scenario);
             Assert.Equal(12.3f, result.force, 3);
-            Assert.Equal(28.64f, result.romX, 3);
-            Assert.Equal(0.45f, result.romY, 3);
+            // Joint-mode ROM travels in hundredths of a degree and reads back in radians, as posted below.
+            Assert.Equal(0.5f, result.romX, 3);
+            Assert.Equal(0.0079f, result.romY, 4);
             Assert.Equal("1", result.institution_id);
 
             var posted = PostAndCapture(new SessionResult("4", "1", "2", "now", 3, 1, 0, 120, 300, 50, 5, 2, 1, 12.37f, 0.5f, 1.9f, 0).GetForm());

@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         public const float PI = MathF.PI;
         public const float Rad2Deg = 180f / MathF.PI;
+        public const float Deg2Rad = MathF.PI / 180f;
 
         public static float Abs(float f) => MathF.Abs(f);
         public static float Min(float a, float b) => MathF.Min(a, b);
