@@ -71,7 +71,7 @@ namespace Tests
                     Assert.Equal("Movement time: 10.0 s", TextOf("ReachingCanvas/ParametersCard/MovementTime"));
                     Assert.Equal("Performance: 0.0", TextOf("ReachingCanvas/ParametersCard/Performance"));
                 }
-                Follow(200f, ratio: s == 2 ? -0.5f : 0f);
+                Follow(200f, ratio: s == 2 ? -50f : 0f);
                 Assert.True(Shown("ReachingCanvas/FinalResult"), stages[s] + " did not end");
                 Assert.NotEqual("MQI: 0.0", TextOf($"ReachingCanvas/FinalResult/{stages[s]}Card/MQI"));
                 if (s < 3)
@@ -166,17 +166,25 @@ namespace Tests
             Assert.Equal(10f, e.GetPerformance(path, Vector2.zero, new Vector2(2, 0), 1, 0.5f));
             Assert.Equal(10f, e.GetOptimality(path, Vector2.zero, new Vector2(2, 0)));
             Assert.Equal(10f, e.GetDeviation(path, Vector2.zero, new Vector2(2, 0)));
+            // Deviation: the distance from the straight path, whatever the reach's length (1.99 gives 1000 / 200).
+            Assert.Equal(5f, e.GetDeviation(new List<Vector2> { new(0, 1.99f), new(2, 1.99f) }, Vector2.zero, new Vector2(4, 0)), 3);
 
-            // Support: 1 + the mean of the ratios below -0.1, clamped to 0..1, times 10.
-            Assert.Equal(6f, e.GetSupport(new List<float> { -0.3f, -0.5f, 0.2f, -0.05f }), 4);
-            Assert.Equal(10f, e.GetSupport(new List<float> { 0f, -0.1f }));
-            Assert.Equal(0f, e.GetSupport(new List<float> { -1.5f }));
+            // Support: the ratios come in percent; 1 + the mean of those below -10 %, clamped to 0..1, times 10.
+            Assert.Equal(6f, e.GetSupport(new List<float> { -30f, -50f, 20f, -5f }), 4);
+            Assert.Equal(10f, e.GetSupport(new List<float> { 0f, -10f }));
+            Assert.Equal(0f, e.GetSupport(new List<float> { -150f }));
 
             // Smoothness: 2 / arc length of the spectrum clamped to 0..1; a hand that does not move (NaN) scores 0.
             List<Vector2> Moves(Func<int, float> x) => Enumerable.Range(0, 60).Select(i => new Vector2(x(i), 0)).ToList();
             Assert.Equal(0f, e.GetSmoothnes(Moves(i => 1), 1));
-            Assert.Equal(10f, e.GetSmoothnes(Moves(i => 2 * (1 - MathF.Cos(MathF.PI * i / 59))), 1));
+            Assert.InRange(e.GetSmoothnes(Moves(i => 2 * (1 - MathF.Cos(MathF.PI * i / 59))), 1), 9.9f, 10f);
             Assert.InRange(e.GetSmoothnes(Moves(i => i * 0.05f + (i % 6 < 3 ? 0.3f : 0)), 1), 1f, 9f);
+            // The speed is the step length, also round the origin; 100 steps give 2 ^ ceil(log2(100) + 4) bins, so KC 410.
+            var arc = Enumerable.Range(0, 101).Select(i => new Vector2(2 * MathF.Cos(i * 0.01f), 2 * MathF.Sin(i * 0.01f))).ToList();
+            var line = Enumerable.Range(0, 101).Select(i => new Vector2(i * 0.02f, 0)).ToList();
+            float onArc = 0;
+            Assert.Contains("KC was 410", CaptureLog(() => onArc = e.GetSmoothnes(arc, 1)));
+            Assert.Equal(e.GetSmoothnes(line, 1), onArc, 2);
         }
 
         /// <summary>The one assessment result stored for patient 1, of that assessment, decrypted as its readers do.</summary>

@@ -152,7 +152,7 @@ namespace Assessmnets.Reaching
             for (int i = 0; i < handPositions.Count; i++)
             {
                 //distance of a point from the optimal path
-                float commonDistance = Vector3.Cross(movement, handPositions[i] - startPoint).magnitude;
+                float commonDistance = Vector3.Cross(movement, handPositions[i] - startPoint).magnitude / movement.magnitude;
                 sumPow2 += commonDistance * commonDistance;
             }
 
@@ -219,10 +219,12 @@ namespace Assessmnets.Reaching
 
         List<float> GetVelocityList(List<Vector2> handPosition, float dT)
         {
-            // Velocity is the change in each position's distance from the origin per dT, not the
-            // step length.
-            List<float> a = GetMagnitudesList(handPosition);
-            List<float> b = MagnitudeDiff(a);
+            // Velocity is the length of each step between samples per dT.
+            List<float> b = new List<float>();
+            for (int i = 1; i < handPosition.Count; i++)
+            {
+                b.Add((handPosition[i] - handPosition[i - 1]).magnitude);
+            }
             for (int i = 0; i < b.Count; i++)
             {
                 b[i] = b[i] / dT;
@@ -244,14 +246,13 @@ namespace Assessmnets.Reaching
 
         int CalculateNFFT(List<float> velocityList)
         {
-            // This squares ceil(log2(n) + 4) instead of raising 2 to it. Example: n = 100 gives
-            // ceil(10.64) = 11, so 121.
-            return (int)Mathf.Pow(Mathf.Ceil(Mathf.Log(velocityList.Count, 2) + 4), 2);
+            // 2 to the power ceil(log2(n) + 4). Example: n = 100 gives ceil(10.64) = 11, so 2048.
+            return (int)Mathf.Pow(2, Mathf.Ceil(Mathf.Log(velocityList.Count, 2) + 4));
         }
 
         /// <summary>
         /// Only the count of frequencies is used, so KC = round((NFFT / 2) × 0.4) and does not
-        /// depend on dT. Example: NFFT 121 gives 61 frequencies and KC = 24.
+        /// depend on dT. Example: NFFT 2048 gives 1025 frequencies and KC = 410.
         /// </summary>
         int CalculateKC(int NFFT, float dT)
         {
@@ -299,7 +300,7 @@ namespace Assessmnets.Reaching
         {
             double[] ft = CreateY(velocity, NFFT);
 
-            // Padded to the next power of two, for example 121 → 128.
+            // Padded to the next power of two; NFFT already is one, so the length stays.
             double[] ftWithZeroPadding = GetArrayWithZeroPadding(ft);
 
             MathNet.Numerics.Complex32[] complex = GetComplexArray(ftWithZeroPadding);
@@ -396,9 +397,9 @@ namespace Assessmnets.Reaching
 
             for (int i = 0; i < filteredArmRatio.Count; i++)
             {
-                // Only ratios below −0.1 count. Support = 1 + their mean, clamped to [0, 1] and
-                // multiplied by 10. Example: −0.3 and −0.5 give 0.6, so 6. With no ratio below
-                // −0.1 the score is 10.
+                // The ratios arrive in percent. Only ratios below −10 % count. Support = 1 + their
+                // mean as a fraction, clamped to [0, 1] and multiplied by 10. Example: −30 and −50
+                // give 0.6, so 6. With no ratio below −10 % the score is 10.
                 if (filteredArmRatio[i] < -0.1f)
                 {
                     averageValues.Add(filteredArmRatio[i]);
@@ -430,7 +431,7 @@ namespace Assessmnets.Reaching
 
             Debug.Log($"TODO: Filter arm ratio data.");
 
-            return armRatio;
+            return retVal;
         }
 
         float GetAverage(List<float> list)
