@@ -112,11 +112,12 @@ public class ReportGenerator : MonoBehaviour {
                 string.IsNullOrEmpty(LocationPointer.currentPatient.id)) {
                 Debug.LogWarning("ReportGenerator: No valid current patient or patient ID. PDF will have placeholder training info and no assessment graphs.");
                 
-                // Clear captured images so graphs from an earlier run are not embedded in this
+                // Clear captured images and training info so an earlier run's are not put in this
                 // report.
                 _capturedOverviewGraphBytes = null; _capturedReachingGraph1Bytes = null;
                 _capturedReachingGraph2Bytes = null; _capturedReachingGraph3Bytes = null;
                 _capturedReachingGraph4Bytes = null; _capturedTremorGraphBytes = null;
+                _parsedTotalPlaytime = "N/A"; _parsedLastSession = "N/A"; _parsedMostPlayed = "N/A";
 
                 string bimeoLogoPath = Path.Combine(Application.streamingAssetsPath, "Logos", "bimeo_logo.png");
                 string ellevikLogoPath = Path.Combine(Application.streamingAssetsPath, "Logos", "ellevik_logo.png");

@@ -28,6 +28,7 @@ namespace Main
             // Settings are null when bimeoMode is not one of "0" to "6".
             settings = GetSettings(bimeoMode);
             this.bimeoMode = bimeoMode;
+            this.joints = joints;
             this.scenarios = GetGameElementList(scenarios, time, difficulties, joints);
         }
         

@@ -40,8 +40,7 @@ namespace Main
 
         /// <summary>
         /// Clears the grid and resets the column counter, then fetches asynchronously; the result
-        /// handler builds the buttons. The therapy handler does not clear the layout or the counter
-        /// itself, so it relies on this reset.
+        /// handler clears them again and builds the buttons.
         /// </summary>
         public void ChangeReportMode()
         {
@@ -293,7 +292,13 @@ namespace Main
                 return;
             }
             
+            // A reply of the other mode that landed after the last reset may have built columns.
+            foreach (Transform child in _verticalReportsLayout.transform)
+            {
+                Destroy(child.gameObject);
+            }
             _column = new List<GameObject>();
+            _columnCounter = -1;
 
             // Only therapy indices 0 to 49 are recognised. Rows outside that range or with a
             // non-numeric index are ignored.

@@ -197,11 +197,12 @@ namespace Main
 
             // Joins the list with commas
             return string.Join(",", scenarios.Select(s => {
-                // Duration is in seconds. Whole minutes are written as they are, so 300 gives "5".
+                // Duration is in seconds. Whole minutes are written as they are, so 300 gives "5",
+                // and others with their fraction, so 90 gives "1.5".
                 float timeInMinutes = s.duration / 60f;
                 
                 if ((timeInMinutes % 1f) != 0) {
-                    return ((int)timeInMinutes).ToString() + ".";
+                    return timeInMinutes.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return ((int)timeInMinutes).ToString();
             }));

@@ -60,6 +60,11 @@ namespace Tests
             Assert.Equal("10,5", program.GetTimesAsString());
             Assert.Equal("-1,-1", program.GetSecondarySettingsAsString());
             Assert.Equal("8,8", program.GetJointsAsString());
+            // A part minute keeps its fraction: 90 s is written as 1.5.
+            second.duration = 90;
+            Assert.Equal("10,1.5", program.GetTimesAsString());
+            // An assessment entry keeps its joints column too.
+            Assert.Equal("8", new AssessmentProgram("1", "Reaching", "", "", "", "8", "0").joints);
         }
 
         [Fact]

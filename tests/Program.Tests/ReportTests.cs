@@ -48,6 +48,17 @@ namespace Tests
             Assert.Equal(new[] { "Reaching", "Tremor" }, GridLabels(Layout, "Name"));
             Assert.Equal(new[] { "11 Jan 2025", "03 Feb 2025" }, GridLabels(Layout, "LastEntry"));
 
+            // Switched back before the assessment reply is handled: that reply lands first, the therapy list still shows whole.
+            Do("select " + Panel + "Mode 0");
+            Do("select " + Panel + "Mode 1");
+            Do("select " + Panel + "Mode 0");
+            System.Threading.Thread.Sleep(500);
+            Assert.True(WaitFor(() => EngineHost.Find(Panel + "Loading")?.activeSelf == false));
+            Run(0.1f);
+            Assert.Equal(new[] { "Snowball", "Whack-a-Mole", "Fruit Picker" }, GridLabels(Layout, "Name"));
+            Do("select " + Panel + "Mode 1");
+            Assert.True(WaitFor(() => GridLabels(Layout, "Name").Count == 2));
+
             Do("click " + Panel + "Back");
             Run(1f);
             Do("click Canvas/Main/Navigation/Reports");
@@ -118,6 +129,13 @@ namespace Tests
             var tremor = EngineHost.Find(View + "Graphs/TremorChart(Clone)");
             Assert.Equal(ChartType.Scatter, tremor.GetComponent<Chart>().chartType);
             Assert.Equal(new[] { 1f, 0.5f, 0.333f }, Values(tremor).Take(3));
+
+            // Back to a therapy report: its chart and selectors show again, the assessment charts hide.
+            Do("select " + Panel + "Mode 0");
+            Assert.True(WaitFor(() => GridLabels(Layout, "Name").Count == 3));
+            Do("click " + Buttons);
+            Assert.True(chart.activeInHierarchy && EngineHost.Find(View + "DifficultyDropdown").activeSelf);
+            Assert.False(graphs.gameObject.activeSelf);
         }
 
         [Fact]
@@ -180,6 +198,7 @@ namespace Tests
             LocationPointer.currentPatient = null;
             Do("click " + Panel + "ExportPdf");
             Assert.Equal(new[] { 0, 0, 0, 0 }, ImagesPerPage(Path.Combine(DataPath, "BimeoReport_N_A.pdf")));
+            Assert.Equal("N/A", EngineHost.GetField<string>(generator, "_parsedTotalPlaytime"));
         }
 
         /// <summary>Logs in, opens the patient at that index of the list (columns of three) and its Report panel.</summary>
