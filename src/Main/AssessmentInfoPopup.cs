@@ -66,6 +66,8 @@ namespace Main
 
             // Wait for the asset to load (non-blocking)
             TextAsset textAsset = await handle.Task;
+            // The popup may have been closed while the asset loaded.
+            if (infoText == null) return;
 
             // A null result means no asset exists for this key in the current locale, and a
             // localized not-found message is shown instead.

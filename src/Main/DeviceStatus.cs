@@ -221,7 +221,7 @@ namespace Main
             
             // Signal Strength Display
             if (sensor.rssiStatus < 170f) { signalIcon.sprite = signal[0]; }
-            else if (sensor.rssiStatus > 170f && sensor.rssiStatus <= 190f) { signalIcon.sprite = signal[1]; }
+            else if (sensor.rssiStatus >= 170f && sensor.rssiStatus <= 190f) { signalIcon.sprite = signal[1]; }
             else if (sensor.rssiStatus > 190f && sensor.rssiStatus <= 205f) { signalIcon.sprite = signal[2]; }
             else if (sensor.rssiStatus > 205f) { signalIcon.sprite = signal[3]; }
         }

@@ -100,7 +100,8 @@ namespace Main
 
             // Set static info first
             if (nameSurname != null) nameSurname.text = Control.LocationPointer.currentPatient.nameSurname;
-            if (arm != null) arm.text = Control.LocationPointer.currentPatient.arm;
+            if (arm != null) arm.text = string.IsNullOrEmpty(Control.LocationPointer.currentPatient.arm) ? "-"
+                : _stringTable.GetEntry("Arm_" + Control.LocationPointer.currentPatient.arm).GetLocalizedString();
             if (notes != null) notes.text = Control.LocationPointer.currentPatient.notes;
 
             if (Control.LocationPointer.databaseConnection != null)

@@ -60,6 +60,8 @@ namespace Main
 
         public void CallSearch()
         {
+            // Nothing to filter until the delayed list request has returned.
+            if (currentPatientList == null) return;
             // Destroy current patient buttons
             foreach (Transform child in verticalPatientsLayout.transform)
             {
