@@ -73,15 +73,15 @@ namespace Control
             _reserve = (int)data[37];
 
 
-            Vector4 sensorResult = new Vector4(data[38], data[39], data[40], data[41]);
+            Vector4 sensorBattery = new Vector4(data[38], data[39], data[40], data[41]);
             sensorError = (int)data[42];
-            Vector4 sensorExists = new Vector4(data[43], data[44], data[45], data[46]);
+            Vector4 sensorRssi = new Vector4(data[43], data[44], data[45], data[46]);
 
             // Sensor order in the packet is upper arm, forearm, master, then pad.
-            upperArmSensor = new SensorStatus(sensorResult[0], sensorExists[0]);
-            forearmSensor = new SensorStatus(sensorResult[1], sensorExists[1]);
-            masterSensor = new SensorStatus(sensorResult[2], sensorExists[2]);
-            padSensor = new SensorStatus(sensorResult[3], sensorExists[3]);
+            upperArmSensor = new SensorStatus(sensorBattery[0], sensorRssi[0]);
+            forearmSensor = new SensorStatus(sensorBattery[1], sensorRssi[1]);
+            masterSensor = new SensorStatus(sensorBattery[2], sensorRssi[2]);
+            padSensor = new SensorStatus(sensorBattery[3], sensorRssi[3]);
 
             macAddress = GetMacAddress(data[47], data[48]);
 
@@ -95,14 +95,13 @@ namespace Control
         /// </summary>
         private long GetMacAddress(float firstPart, float secondPart)
         {
-            byte[] bytes0 = BitConverter.GetBytes(firstPart);
-            byte[] bytes1 = BitConverter.GetBytes(secondPart);
-            int first_32b = BitConverter.ToInt32(bytes1, 0);
-            int second_32b = BitConverter.ToInt32(bytes0, 0);
+            byte[] highBytes = BitConverter.GetBytes(firstPart);
+            byte[] lowBytes = BitConverter.GetBytes(secondPart);
+            int lowWord = BitConverter.ToInt32(lowBytes, 0);
+            int highWord = BitConverter.ToInt32(highBytes, 0);
             // The uint cast stops sign extension from filling the high half with ones when the low
             // word's top bit is set.
-            long output = ((long)second_32b << 32) | (uint)first_32b;
-            return output;
+            return ((long)highWord << 32) | (uint)lowWord;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Control
         {
             LocationPointer.resourceLoader = this;
             PrepareMusic();
-            PerparImages();
+            PrepareImages();
         }
 
         void PrepareMusic()
@@ -48,7 +48,7 @@ namespace Control
                 RockSongNames.Add("Rock_" + i);
             }
         }
-        void PerparImages()
+        void PrepareImages()
         {
             // Image numbers start at 1, and each category gets 25 names. A literal "0" is always
             // prefixed, so 1 gives "Food_01", 10 gives "Food_010" and 25 gives "Food_025".

@@ -69,7 +69,7 @@ namespace Control
             deviceMode = int.Parse(inData[9]);
             jointMode = int.Parse(inData[10]);
             arm = int.Parse(inData[11]);
-            force = ForceTofloat(inData[12]);
+            force = ForceToFloat(inData[12]);
             // deviceMode must already be assigned here because the ROM scaling depends on it.
             romX = RomToFloat(inData[13], (DeviceMode)deviceMode);
             romY = RomToFloat(inData[14], (DeviceMode)deviceMode);
@@ -128,14 +128,14 @@ namespace Control
 
         private int ForceToInt(float force)
         {
-            // Stored in tenths and truncated toward zero, so 12.37 becomes 123. ForceTofloat reads
+            // Stored in tenths and truncated toward zero, so 12.37 becomes 123. ForceToFloat reads
             // "123" back as 12.3.
             return (int)(force * 10);
         }
         private int RomToInt(float rom)
         {
             //multiple by 100 to get 2 decimal points
-            if (deviceMode == 5)
+            if (deviceMode == (int)DeviceMode.JointMode)
             {
                 // Radians become hundredths of a degree, truncated. For example, 0.5 rad gives 0.5
                 // * 57.2958 * 100 = 2864.
@@ -150,7 +150,7 @@ namespace Control
 
 
 
-        private float ForceTofloat(string force)
+        private float ForceToFloat(string force)
         {
             // float.Parse uses the current culture's decimal separator.
             return float.Parse(force) / 10;
