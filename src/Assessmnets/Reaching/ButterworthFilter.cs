@@ -32,7 +32,7 @@ namespace Assessmnets.Reaching
 			newIndata[EdgesCount + 3] = newIndata[EdgesCount + 2] = indata[EdgesCount];
 
 			// Initialization
-			ITCO = System.Math.Tan(CutOff * 3.14159265358979 / Samplingrate);
+			ITCO = System.Math.Tan(CutOff * System.Math.PI / Samplingrate);
 			a2 = 1.414213562 * ITCO;
 			b1 = ITCO * ITCO;
 			b2 = 1 + a2 + b1;

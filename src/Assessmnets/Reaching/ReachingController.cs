@@ -68,7 +68,7 @@ namespace Assessmnets.Reaching
         private float _targetRadious;
         
         
-        private List<ReachingDirection> _currentSeuqence;
+        private List<ReachingDirection> _currentSequence;
 
         [SerializeField] private AudioListener _audioListener;
 
@@ -184,7 +184,7 @@ namespace Assessmnets.Reaching
             _remainingTrialNumber--;
             _isCapturingMovement = false;
             _movementTime = 0;
-            _currentSeuqence = GetRandomDirectionSequence();
+            _currentSequence = GetRandomDirectionSequence();
             GoToCenter();
         }
 
@@ -201,9 +201,7 @@ namespace Assessmnets.Reaching
 
         private GameObject SpawnTarget(ReachingDirection direction, GameObject targetPrefab)
         {
-            GameObject target = Instantiate(targetPrefab, GetPosition(direction), Quaternion.identity, gameObject.transform);
-            TargetScript _targetScript = target.GetComponent<TargetScript>();
-            return target;
+            return Instantiate(targetPrefab, GetPosition(direction), Quaternion.identity, gameObject.transform);
         }
 
         /// <summary>
@@ -227,20 +225,17 @@ namespace Assessmnets.Reaching
                 ReachingDirection.NorthWest,
             };
             
-            // This is the same list, not a copy, and it is shuffled in place. Random.Range(int,
-            // int) excludes the maximum, so each swap picks from i to Count - 1 and every ordering
-            // is equally likely.
-            List<ReachingDirection> randomSequence = directionSequence;
-
-            for (int i = 0; i < randomSequence.Count; i++)
+            // The list is shuffled in place. Random.Range(int, int) excludes the maximum, so each
+            // swap picks from i to Count - 1 and every ordering is equally likely.
+            for (int i = 0; i < directionSequence.Count; i++)
             {
-                var temp = randomSequence[i];
-                int randomIndex = UnityEngine.Random.Range(i, randomSequence.Count);
-                randomSequence[i] = randomSequence[randomIndex];
-                randomSequence[randomIndex] = temp;
+                var temp = directionSequence[i];
+                int randomIndex = UnityEngine.Random.Range(i, directionSequence.Count);
+                directionSequence[i] = directionSequence[randomIndex];
+                directionSequence[randomIndex] = temp;
             }
 
-            return randomSequence;
+            return directionSequence;
         }
 
         /// <summary>
@@ -284,15 +279,15 @@ namespace Assessmnets.Reaching
         public void CenterReached()
         {
             //Start Capturing
-            Debug.Log(_currentSeuqence.Count);
+            Debug.Log(_currentSequence.Count);
             // Each reach gets fresh sample lists, so samples never carry over between targets.
-            if (_currentSeuqence.Count > 0)
+            if (_currentSequence.Count > 0)
             {
                 _isCapturingMovement = true;
                 _handPositions = new List<Vector2>();
                 _armPowerRatio = new List<float>();
             
-                GameObject target = SpawnTarget(GetNextDirection(_currentSeuqence), _targetPrefab);
+                GameObject target = SpawnTarget(GetNextDirection(_currentSequence), _targetPrefab);
                 _currentTargetPosition = target.transform.position;
                 // Read at spawn, before TargetScript swaps radii on entry, so this is the entering
                 // radius.

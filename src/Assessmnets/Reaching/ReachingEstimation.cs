@@ -71,12 +71,12 @@ namespace Assessmnets.Reaching
             MQI = (performance + optimality + velocity + deviation + smoothness + support) / 6;
         }
 
-        public float GetPerformance(List<Vector2> handPoistions, Vector2 startPosition, Vector2 targetPosition, float targetRadious, float movementTime)
+        public float GetPerformance(List<Vector2> handPositions, Vector2 startPosition, Vector2 targetPosition, float targetRadious, float movementTime)
         {
             // log2(path / radius + 1) is divided by movementTime and then scaled by 5 /
             // movementTime. Example: path 20, radius 5, time 2 s gives log2(5) ≈ 2.32, then 1.16,
             // then 2.9. Only the top is capped.
-            float performance = Mathf.Log((GetActualPath(handPoistions) / targetRadious) + 1, 2);
+            float performance = Mathf.Log((GetActualPath(handPositions) / targetRadious) + 1, 2);
             performance /= movementTime;
             performance = (5 * performance) / movementTime;
 
@@ -84,10 +84,10 @@ namespace Assessmnets.Reaching
             return performance;
         }
 
-        public float GetOptimality(List<Vector2> handPoistions, Vector2 startingPosition, Vector2 targetPosition)
+        public float GetOptimality(List<Vector2> handPositions, Vector2 startingPosition, Vector2 targetPosition)
         {
             float optimalPath = (targetPosition - startingPosition).magnitude;
-            float actualPath = GetActualPath(handPoistions);
+            float actualPath = GetActualPath(handPositions);
 
             // A path ratio of 0.25 maps to 0 and 0.85 maps to 10. Example: optimal 10, actual 12.5
             // gives ratio 0.8 and a score of 9.17. A zero actual path gives infinity, which clamps
@@ -134,12 +134,12 @@ namespace Assessmnets.Reaching
 
         public float GetVelocity(List<Vector2> handPositions, float movementTime, float targetWaitTime)
         {
-            float Vm = GetActualPath(handPositions);
+            float actualPath = GetActualPath(handPositions);
 
             // Example: path 20, time 5 s, wait 2 s gives 3 × 20 / 4 = 15, capped to 10. If
             // movementTime is at most half the wait, the result is infinite or negative. Only the
             // top is capped.
-            float velocity = 3 * (Vm / (movementTime - (targetWaitTime / 2)));
+            float velocity = 3 * (actualPath / (movementTime - (targetWaitTime / 2)));
             if (velocity > 10) { velocity = 10; }
             return velocity;
         }
@@ -220,16 +220,16 @@ namespace Assessmnets.Reaching
         List<float> GetVelocityList(List<Vector2> handPosition, float dT)
         {
             // Velocity is the length of each step between samples per dT.
-            List<float> b = new List<float>();
+            List<float> velocities = new List<float>();
             for (int i = 1; i < handPosition.Count; i++)
             {
-                b.Add((handPosition[i] - handPosition[i - 1]).magnitude);
+                velocities.Add((handPosition[i] - handPosition[i - 1]).magnitude);
             }
-            for (int i = 0; i < b.Count; i++)
+            for (int i = 0; i < velocities.Count; i++)
             {
-                b[i] = b[i] / dT;
+                velocities[i] = velocities[i] / dT;
             }
-            return b;
+            return velocities;
         }
 
         List<float> MagnitudeDiff(List<float> list)
@@ -309,36 +309,35 @@ namespace Assessmnets.Reaching
 
             // Magnitudes are divided by the first bin and then differenced. A zero first bin makes
             // them infinite or NaN.
-            List<float> absY = MagnitudeDiff(GetAbsoluteY(complex));
-            return absY;
+            return MagnitudeDiff(GetAbsoluteY(complex));
         }
 
         MathNet.Numerics.Complex32[] GetComplexArray(double[] array)
         {
-            MathNet.Numerics.Complex32[] compleArray = new MathNet.Numerics.Complex32[array.Length];
+            MathNet.Numerics.Complex32[] complexArray = new MathNet.Numerics.Complex32[array.Length];
 
             for (int i = 0; i < array.Length; i++)
             {
-                compleArray[i] = new(
+                complexArray[i] = new(
                     (float)array[i],
                     0
                     );
             }
 
-            return compleArray;
+            return complexArray;
         }
 
         double[] GetArrayWithZeroPadding(double[] array)
         {
             int twoPowerValue = (int)System.Math.Ceiling(Mathf.Log(array.Length, 2));
 
-            double[] newCount = new double[(int)Mathf.Pow(2, twoPowerValue)];
+            double[] paddedArray = new double[(int)Mathf.Pow(2, twoPowerValue)];
 
             for (int i = 0; i < array.Length; i++)
             {
-                newCount[i] = array[i];
+                paddedArray[i] = array[i];
             }
-            return newCount;
+            return paddedArray;
         }
 
         double[] CreateY(List<float> velocity, int NFFT)

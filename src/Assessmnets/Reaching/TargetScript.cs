@@ -49,7 +49,6 @@ namespace Assessmnets.Reaching
             if (_maxWaitTime <= _timePassed)
             {
                 _parentScript.TargetMissed(_maxWaitTime);
-                GetComponent<AudioSource>();
                 Destroy(gameObject);
             }
             

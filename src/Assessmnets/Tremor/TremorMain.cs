@@ -44,7 +44,7 @@ namespace Assessmnets.Tremor
 		/// <summary>
 		/// One slot per reference point, matching pointsNumber.
 		/// </summary>
-		private Complex32[] distances = new Complex32[2193];
+		private Complex32[] distances = new Complex32[pointsNumber];
 
 		List<float> absFFT;
 		bool track;
@@ -114,7 +114,7 @@ namespace Assessmnets.Tremor
 		void UserDraw()
 		{
 			count++;
-			if (count <= 2192)
+			if (count < pointsNumber)
 			{
 				referenceCursor.transform.position = referenceSpiral.GetPosition(count);
 			}
@@ -136,15 +136,14 @@ namespace Assessmnets.Tremor
 			for (int i = 0; i < drawnSpiral.positionCount; i++)
 			{
 				// Points are paired by sample index, which means by time, not by nearest point.
-				var temp = Vector3.Distance(drawnSpiral.GetPosition(i), referenceSpiral.GetPosition(i));
-				distances[i] = (Complex32) temp;
+				distances[i] = Vector3.Distance(drawnSpiral.GetPosition(i), referenceSpiral.GetPosition(i));
 			}
 
 			// The transform is in place, so distances now holds the spectrum.
 			Fourier.Forward(distances);
-			foreach (var myCompex in distances)
+			foreach (var bin in distances)
 			{
-				absFFT.Add(Mathf.Sqrt((myCompex.Real * myCompex.Real) + (myCompex.Imaginary * myCompex.Imaginary)));
+				absFFT.Add(Mathf.Sqrt((bin.Real * bin.Real) + (bin.Imaginary * bin.Imaginary)));
 			}
 
 			DrawGraph();
