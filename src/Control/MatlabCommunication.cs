@@ -162,7 +162,7 @@ namespace Control
                     // StoreData runs on this thread, not the Unity main thread.
                     _dataFromMatlab.StoreData(results);
                 }
-                catch (ThreadAbortException e)
+                catch (ThreadAbortException)
                 {
                     Debug.Log("Receiving thread was aborted.");
                 }
@@ -198,7 +198,7 @@ namespace Control
                         _sendingSocket.Send(sdData, sdData.Length, serverEndPoint);
                     }
                 }
-                catch (ThreadAbortException e)
+                catch (ThreadAbortException)
                 {
                     Debug.Log("Sending thread was aborted.");
                 }
