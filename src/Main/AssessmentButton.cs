@@ -29,7 +29,7 @@ namespace Main
         
         [SerializeField] private System.Collections.Generic.List<LocalizedString> bimeoModeText;
         
-        private AssessmentProgram _therapyProgram;
+        private AssessmentProgram _assessmentProgram;
         
         private void Awake()
         {
@@ -52,20 +52,20 @@ namespace Main
                 if (infoPopup != null)
                 {
                     // Passes the program stored by SetData, which is null before SetData runs.
-                    infoPopup.Setup(_therapyProgram); 
+                    infoPopup.Setup(_assessmentProgram); 
                 }
             }
         }
 
-        public void SetData(AssessmentProgram therapyProgram)
+        public void SetData(AssessmentProgram assessmentProgram)
         {
             // tName is used as the entry key in BimeoLanguagesTable, not as display text.
             tName.text = LocalizationSettings.StringDatabase.GetLocalizedString((TableReference)"BimeoLanguagesTable",
-                (TableEntryReference)therapyProgram.tName, LocalizationSettings.SelectedLocale);
+                (TableEntryReference)assessmentProgram.tName, LocalizationSettings.SelectedLocale);
            
             // bimeoModeText needs seven entries, one for each code "0" to "6". Any other code
             // keeps the current text.
-            bimeoMode.text = therapyProgram.bimeoMode switch
+            bimeoMode.text = assessmentProgram.bimeoMode switch
             {
                 "0" => bimeoModeText[0].GetLocalizedString(),
                 "1" => bimeoModeText[1].GetLocalizedString(), 
@@ -79,8 +79,8 @@ namespace Main
             
             // id must parse as an integer from 1 up to the number of icons. For example, id "1"
             // uses the first icon.
-            bimeoModeIcon.texture = assessmentIcons[int.Parse(therapyProgram.id) - 1];
-            _therapyProgram = therapyProgram;
+            bimeoModeIcon.texture = assessmentIcons[int.Parse(assessmentProgram.id) - 1];
+            _assessmentProgram = assessmentProgram;
             
             // Only ids "1" and "3" stay clickable. This method disables the button but never
             // re-enables it.
@@ -92,7 +92,7 @@ namespace Main
 
         private bool CheckIfImplemented()
         {
-            switch (_therapyProgram.id)
+            switch (_assessmentProgram.id)
             {
                 case "1":
                     return true;
@@ -107,8 +107,8 @@ namespace Main
         {
             Debug.LogWarning("Correctly implement StartAssessment.");
 
-            LocationPointer.dataToMatlab.deviceMode = _therapyProgram.settings.deviceModeValue;
-            LocationPointer.dataToMatlab.jointOfInterest = _therapyProgram.settings.jointTypeValue;
+            LocationPointer.dataToMatlab.deviceMode = _assessmentProgram.settings.deviceModeValue;
+            LocationPointer.dataToMatlab.jointOfInterest = _assessmentProgram.settings.jointTypeValue;
             Debug.LogError("Implement a different system for loading assessments");
         }
         

@@ -47,8 +47,7 @@ namespace Main
         
         private List<GameElement> GetGameElementList(string scenarios, string time, string difficulties, string joints)
         {
-            List<GameElement> temp = new List<GameElement>();
-            return temp;
+            return new List<GameElement>();
         }
         
         /// <summary>

@@ -82,11 +82,11 @@ namespace Main
                  string armDisplayIdNull = "-";
                  if (!string.IsNullOrEmpty(Control.LocationPointer.currentPatient.arm))
                  {
-                     // Determine scenario label based on arm value
-                     string scenarioLabelNull = "Arm_" + Control.LocationPointer.currentPatient.arm;
+                     // Determine the arm label key from the arm value
+                     string armKeyNull = "Arm_" + Control.LocationPointer.currentPatient.arm;
                      // The arm value is appended to "Arm_" to build the table key, so each stored
                      // arm value needs a matching entry.
-                     armDisplayIdNull = _stringTable.GetEntry(scenarioLabelNull).GetLocalizedString();
+                     armDisplayIdNull = _stringTable.GetEntry(armKeyNull).GetLocalizedString();
                  }
                  if (arm != null) arm.text = armDisplayIdNull;
 

@@ -30,7 +30,6 @@ namespace Main
 
         private void FillPatients()
         {
-            _ = DBManager.clinicianID;
             Control.LocationPointer.connectionTimeoutHandler.ListPatients(DBManager.institutionID, ResultHandlerListPatients, "KNBM0001"); 
         }
 

@@ -63,7 +63,7 @@ namespace Main
         /// </summary>
         private List<GameElement> GetGameElementList(string scenarios, string difficulties, string time, string second, string joints)
         {
-            List<GameElement> temp = new List<GameElement>();
+            List<GameElement> elements = new List<GameElement>();
             
             string[] scenariosArray = scenarios.Split(',');
             string[] difficultyArray = difficulties.Split(',');
@@ -74,7 +74,7 @@ namespace Main
             // An empty scenarios string gives no elements, whatever the other columns hold.
             if (scenariosArray.Length == 1 && string.IsNullOrEmpty(scenariosArray[0]))
             {
-                return temp;
+                return elements;
             }
 
             for (int i = 0; i < scenariosArray.Length; i++)
@@ -104,11 +104,11 @@ namespace Main
                         currentSecondary
                     );
 
-                    temp.Add(element);
+                    elements.Add(element);
                 }
             }
 
-            return temp;
+            return elements;
         }
         
         /// <summary>
