@@ -11,7 +11,6 @@ using Main;
 
 using ChartSeries = ChartUtil.Series;
 using ChartData = ChartUtil.Data;
-using ChartOptions = ChartUtil.ChartOptions;
 using ChartType = ChartUtil.ChartType;
 using Chart = ChartUtil.Chart;
 
@@ -232,7 +231,7 @@ public class ReportGenerator : MonoBehaviour {
             List<float> times = gameTimesMinutes[scenarioId];
             
             float avgScore = scores.Count > 0 ? (float)scores.Average(s => s) : 0f;
-            float avgTime = times.Count > 0 ? (float)times.Average(t => t) : 0f;
+            float avgTime = times.Count > 0 ? times.Average() : 0f;
 
             string gameName = Control.ScenarioInformation.GetLocalizedScenarioName((TherapyScenarios)scenarioId);
             // "Scenario_Unknown" is treated the same as no name, and the raw ID is shown instead.
@@ -273,7 +272,6 @@ public class ReportGenerator : MonoBehaviour {
         // The fully qualified name is needed because the ChartData alias above means
         // ChartUtil.Data points, not this component.
         ChartUtil.ChartData chartDataComp = chart.GetComponent<ChartUtil.ChartData>();
-        ChartOptions imageOptions = chart.GetComponent<ChartOptions>(); 
         if (chartDataComp == null) { Debug.LogError("ConfigureChartForOverview: ChartData component missing for Overview chart."); return; }
 
         chartDataComp.series.Clear(); chartDataComp.categories.Clear();
@@ -550,7 +548,6 @@ public class ReportGenerator : MonoBehaviour {
     }
     private void ConfigureChartForTremor(Chart chart, Main.AssessmentReport reportData, int tremorSeriesIndexInList) {
         ChartUtil.ChartData chartDataComp = chart.GetComponent<ChartUtil.ChartData>();
-        ChartOptions imageOptions = chart.GetComponent<ChartOptions>();
         
         if (chartDataComp == null) {
             Debug.LogError("ConfigureChartForTremor: ChartData component missing for Tremor chart."); 

@@ -39,8 +39,8 @@ namespace Main
             }
 
 
-            string[] temp = latestDate.Split('-');
-            temp[1] = temp[1] switch {
+            string[] dateParts = latestDate.Split('-');
+            dateParts[1] = dateParts[1] switch {
                 "01" => " Jan ",
                 "02" => " Feb ",
                 "03" => " Mar ",
@@ -53,11 +53,11 @@ namespace Main
                 "10" => " Oct ",
                 "11" => " Nov ",
                 "12" => " Dec ",
-                _ => temp[1]
+                _ => dateParts[1]
             };
             // This throws if the date has fewer than three '-' parts or the day part is shorter
             // than two characters.
-            _lastEntry.text = temp[2].Substring(0,2) + temp[1] + temp[0];
+            _lastEntry.text = dateParts[2].Substring(0,2) + dateParts[1] + dateParts[0];
             _anagram.text = report[0].name.Substring(0,1);
             currentReports = report;
 
@@ -67,19 +67,19 @@ namespace Main
         {
             // The lookup key is "Assessment_" plus the name. A result containing "Error" is
             // treated like a missing entry.
-            string dateString = "Assessment_"+report[0].name;
-            string localizedTherapyName = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("GalterioLanguagesTable",dateString);
-            if (!string.IsNullOrEmpty(localizedTherapyName) && !localizedTherapyName.Contains("Error"))
+            string entryKey = "Assessment_"+report[0].name;
+            string localizedAssessmentName = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("GalterioLanguagesTable",entryKey);
+            if (!string.IsNullOrEmpty(localizedAssessmentName) && !localizedAssessmentName.Contains("Error"))
             {
-                _reportName.text = localizedTherapyName;
+                _reportName.text = localizedAssessmentName;
             }
             else
             {
                 _reportName.text = AddSpacesToSentence(report[0].name);
             }
 
-            string[] temp = latestDate.Split('-');
-            temp[1] = temp[1] switch {
+            string[] dateParts = latestDate.Split('-');
+            dateParts[1] = dateParts[1] switch {
                 "01" => " Jan ",
                 "02" => " Feb ",
                 "03" => " Mar ",
@@ -92,9 +92,9 @@ namespace Main
                 "10" => " Oct ",
                 "11" => " Nov ",
                 "12" => " Dec ",
-                _ => temp[1]
+                _ => dateParts[1]
             };
-            _lastEntry.text = temp[2].Substring(0,2) + temp[1] + temp[0];
+            _lastEntry.text = dateParts[2].Substring(0,2) + dateParts[1] + dateParts[0];
             _anagram.text = report[0].name.Substring(0,1);
             currentReportsAssessment = report;
 

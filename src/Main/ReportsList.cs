@@ -166,13 +166,13 @@ namespace Main
                             // Parse ReachingEstimation JSON format
                             try
                             {
-                                var scoresADT = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ReachingEstimation>>(item.result);
-                                if (scoresADT != null)
+                                var estimations = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ReachingEstimation>>(item.result);
+                                if (estimations != null)
                                 {
                                     // A null estimate contributes eight zeros, so every estimate
                                     // fills exactly eight slots in the order performance through
                                     // MQI. For example, two estimates give a list of 16 floats.
-                                    var flattenedScores = scoresADT.SelectMany(s => 
+                                    var flattenedScores = estimations.SelectMany(s => 
                                         s != null ? new float[] { 
                                             s.performance, s.optimality, s.velocity, s.deviation, 
                                             s.smoothness, s.support, s.movementTime, s.MQI 
@@ -193,10 +193,10 @@ namespace Main
                         case 3:
                             try
                             {
-                                ChartUtil.Series temp = Newtonsoft.Json.JsonConvert.DeserializeObject<ChartUtil.Series>(item.result);
-                                if (temp != null)
+                                ChartUtil.Series tremorSeries = Newtonsoft.Json.JsonConvert.DeserializeObject<ChartUtil.Series>(item.result);
+                                if (tremorSeries != null)
                                 {
-                                    tremorScore.Add(temp);
+                                    tremorScore.Add(tremorSeries);
                                 }
                                 else
                                 {
@@ -263,19 +263,19 @@ namespace Main
         }
 
         /// <summary>
-        /// Rows are tab-separated with fields "therapyIndex|date|errors|…|score|mode"; the fourth
+        /// Rows are tab-separated with fields "therapyIndex|date|difficulty|…|score|mode"; the fourth
         /// field is not read. A trailing tab leaves an empty last element, which is removed.
         /// </summary>
         private void ResultHandlerListTherapySessions(string result)
         {
-            string[] temp = result.Split('\t');
+            string[] rows = result.Split('\t');
 
-            if (temp.Length > 0)
+            if (rows.Length > 0)
             {
                 // Check if the last element is a blank and remove it if necessary
-                if (string.IsNullOrEmpty(temp[temp.Length - 1]))
+                if (string.IsNullOrEmpty(rows[rows.Length - 1]))
                 {
-                    Array.Resize(ref temp, temp.Length - 1);
+                    Array.Resize(ref rows, rows.Length - 1);
                 }
             }
 
@@ -286,7 +286,7 @@ namespace Main
             
 
 
-            if(temp == null || temp.Length == 0)
+            if(rows == null || rows.Length == 0)
             {
                 Debug.LogWarning("Parser received null or empty data.");
                 return;
@@ -305,9 +305,9 @@ namespace Main
             bool[] therapy = new bool[50];
 
 
-            foreach (string i in temp) {
-                if (string.IsNullOrWhiteSpace(i)) continue;
-                string[] component = i.Split('|');
+            foreach (string row in rows) {
+                if (string.IsNullOrWhiteSpace(row)) continue;
+                string[] component = row.Split('|');
                 if (component.Length > 0 && int.TryParse(component[0], out int therapyIndex) && therapyIndex >= 0 && therapyIndex < therapy.Length) {
                     therapy[therapyIndex] = true;
                 }
@@ -315,7 +315,7 @@ namespace Main
 
             List<List<Report>> reportObjectsList = new List<List<Report>>();
             List<string> reportDatesList = new List<string>();
-            List<int> reportNumberedDates = new List<int>();
+            List<int> reportSessionCounts = new List<int>();
 
             // For each flagged index, every row is scanned again, so the cost is flagged indices
             // times rows.
@@ -323,38 +323,38 @@ namespace Main
             {
                 if (value.value)
                 {
-                    List<string> heARTs = new List<string>();
-                    List<string> whoARTs = new List<string>();
-                    List<string> plARTs = new List<string>();
-                    List<string> maARTs = new List<string>();
-                    List<string> soARTs = new List<string>();
-                    List<string> piARTs = new List<string>();
+                    List<string> padUnimanualDates = new List<string>();
+                    List<string> padBimanualDates = new List<string>();
+                    List<string> verticalBimanualDates = new List<string>();
+                    List<string> jointModeDates = new List<string>();
+                    List<string> supportSphereDates = new List<string>();
+                    List<string> verticalUnimanualDates = new List<string>();
 
-                    List<int> heErrors = new List<int>();
-                    List<int> whoErrors = new List<int>();
-                    List<int> plErrors = new List<int>();
-                    List<int> maErrors = new List<int>();
-                    List<int> soErrors = new List<int>();
-                    List<int> piErrors = new List<int>();
+                    List<int> padUnimanualDifficulties = new List<int>();
+                    List<int> padBimanualDifficulties = new List<int>();
+                    List<int> verticalBimanualDifficulties = new List<int>();
+                    List<int> jointModeDifficulties = new List<int>();
+                    List<int> supportSphereDifficulties = new List<int>();
+                    List<int> verticalUnimanualDifficulties = new List<int>();
 
-                    List<int> heScores = new List<int>();
-                    List<int> whoScores = new List<int>();
-                    List<int> plScores = new List<int>();
-                    List<int> maScores = new List<int>();
-                    List<int> soScores = new List<int>();
-                    List<int> piScores = new List<int>();
+                    List<int> padUnimanualScores = new List<int>();
+                    List<int> padBimanualScores = new List<int>();
+                    List<int> verticalBimanualScores = new List<int>();
+                    List<int> jointModeScores = new List<int>();
+                    List<int> supportSphereScores = new List<int>();
+                    List<int> verticalUnimanualScores = new List<int>();
 
                     string latestDate = "2001-01-01";
-                    int numberedLatestDate = 0;
+                    int sessionCount = 0;
 
-                    foreach (string i in temp)
+                    foreach (string row in rows)
                     {
-                        if (string.IsNullOrWhiteSpace(i)) continue;
-                        string[] component = i.Split('|');
-                        // A row needs six fields and numeric index, error and score values. A
+                        if (string.IsNullOrWhiteSpace(row)) continue;
+                        string[] component = row.Split('|');
+                        // A row needs six fields and numeric index, difficulty and score values. A
                         // flagged index whose rows all fail this check keeps the default
                         // latestDate and a count of zero.
-                        if (component.Length >= 6 && int.TryParse(component[0], out int therapyInt) && int.TryParse(component[2], out int errInt) && int.TryParse(component[4], out int scoreInt))
+                        if (component.Length >= 6 && int.TryParse(component[0], out int therapyInt) && int.TryParse(component[2], out int difficultyInt) && int.TryParse(component[4], out int scoreInt))
                         {
                             if (value.i == therapyInt)
                             {
@@ -364,46 +364,46 @@ namespace Main
                                 switch (component[5])
                                 {
                                     case ("0"):
-                                    whoARTs.Add(component[1]);
-                                    whoErrors.Add(errInt);
-                                    whoScores.Add(scoreInt);
+                                    padBimanualDates.Add(component[1]);
+                                    padBimanualDifficulties.Add(difficultyInt);
+                                    padBimanualScores.Add(scoreInt);
                                     break;
 
                                     case ("1"):
-                                    heARTs.Add(component[1]);
-                                    heErrors.Add(errInt);
-                                    heScores.Add(scoreInt);
+                                    padUnimanualDates.Add(component[1]);
+                                    padUnimanualDifficulties.Add(difficultyInt);
+                                    padUnimanualScores.Add(scoreInt);
                                     break;
 
                                     case ("2"):
-                                    plARTs.Add(component[1]);
-                                    plErrors.Add(errInt);
-                                    plScores.Add(scoreInt);
+                                    verticalBimanualDates.Add(component[1]);
+                                    verticalBimanualDifficulties.Add(difficultyInt);
+                                    verticalBimanualScores.Add(scoreInt);
                                     break;
 
                                     case ("3"):
-                                    piARTs.Add(component[1]);
-                                    piErrors.Add(errInt);
-                                    piScores.Add(scoreInt);
+                                    verticalUnimanualDates.Add(component[1]);
+                                    verticalUnimanualDifficulties.Add(difficultyInt);
+                                    verticalUnimanualScores.Add(scoreInt);
                                     break;
 
                                     case ("4"):
-                                    soARTs.Add(component[1]);
-                                    soErrors.Add(errInt);
-                                    soScores.Add(scoreInt);
+                                    supportSphereDates.Add(component[1]);
+                                    supportSphereDifficulties.Add(difficultyInt);
+                                    supportSphereScores.Add(scoreInt);
                                     break;
 
                                     case ("5"):
-                                    maARTs.Add(component[1]);
-                                    maErrors.Add(errInt);
-                                    maScores.Add(scoreInt);
+                                    jointModeDates.Add(component[1]);
+                                    jointModeDifficulties.Add(difficultyInt);
+                                    jointModeScores.Add(scoreInt);
                                     break;
                                 }
 
-                                // latestDate is the last matching row in server order.
-                                // numberedLatestDate counts those rows and is not a date.
+                                // latestDate is the last matching row in server order, and
+                                // sessionCount counts those rows.
                                 latestDate = component[1];
-                                numberedLatestDate ++;
+                                sessionCount ++;
                             }
 
                         }
@@ -412,21 +412,21 @@ namespace Main
                     List<Report> report = new List<Report>();
                     // Every button always gets six Reports in mode order 0 to 5, including empty
                     // ones.
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",0,whoARTs,whoErrors, whoScores));
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",1,heARTs,heErrors,heScores));
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",2,plARTs,plErrors,plScores));
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",3,piARTs,piErrors,piScores));
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",4,soARTs,soErrors,soScores));
-                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",5,maARTs,maErrors,maScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",0,padBimanualDates,padBimanualDifficulties, padBimanualScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",1,padUnimanualDates,padUnimanualDifficulties,padUnimanualScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",2,verticalBimanualDates,verticalBimanualDifficulties,verticalBimanualScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",3,verticalUnimanualDates,verticalUnimanualDifficulties,verticalUnimanualScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",4,supportSphereDates,supportSphereDifficulties,supportSphereScores));
+                    report.Add(new Report(((TherapyScenarios)value.i).ToString(),"Therapy",5,jointModeDates,jointModeDifficulties,jointModeScores));
 
                     reportObjectsList.Add(report);
                     reportDatesList.Add(latestDate);
-                    reportNumberedDates.Add(numberedLatestDate);
+                    reportSessionCounts.Add(sessionCount);
                 }
             }
             // Buttons are ordered by row count, highest first. OrderByDescending is stable, so
             // ties keep ascending therapy index order.
-            int[] sortedIndices = reportNumberedDates.Select((value, index) => new { Value = value, Index = index })
+            int[] sortedIndices = reportSessionCounts.Select((value, index) => new { Value = value, Index = index })
                             .OrderByDescending(x => x.Value)
                             .Select(x => x.Index)
                             .ToArray();

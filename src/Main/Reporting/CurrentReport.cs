@@ -469,11 +469,11 @@ namespace Main.Reporting
             for (int i = 0; i < 4; ++i) dataForCharts.Add(new List<Data>());
 
             // Sessions arrive in chronological order (oldest to newest)
-            List<List<float>> reversedScoresReaching = report.scoresReaching.ToList();
+            List<List<float>> sessionsScores = report.scoresReaching.ToList();
 
-            for (int sessionIdx = 0; sessionIdx < reversedScoresReaching.Count; sessionIdx++)
+            for (int sessionIdx = 0; sessionIdx < sessionsScores.Count; sessionIdx++)
             {
-                List<float> sessionScores = reversedScoresReaching[sessionIdx];
+                List<float> sessionScores = sessionsScores[sessionIdx];
 
                 // Sanity check for sessionScores length
                 if (sessionScores.Count < (parameterIndex + 1) + (24))
@@ -728,14 +728,13 @@ namespace Main.Reporting
             }
 
             // The dropdown index maps directly to the stored tremor scores
-            int selctedDate = TremorDatesDropdown.value;
             // Relies on entryDate and scoresTremor sharing order and length.
-            int realTremorDateIndex = selctedDate;
+            int realTremorDateIndex = TremorDatesDropdown.value;
 
             // Ensure the calculated index is valid
             if (realTremorDateIndex < 0 || realTremorDateIndex >= report.scoresTremor.Count)
             {
-                Debug.LogError($"ShowTremorReport: Invalid index calculated for scoresTremor: {realTremorDateIndex}. Dropdown value: {selctedDate}, scoresTremor count: {report.scoresTremor.Count}.");
+                Debug.LogError($"ShowTremorReport: Invalid index calculated for scoresTremor: {realTremorDateIndex}. Dropdown value: {realTremorDateIndex}, scoresTremor count: {report.scoresTremor.Count}.");
                 return; // Prevent further errors
             }
 
