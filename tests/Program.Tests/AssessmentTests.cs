@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 12 to 14: the assessment list, the reaching and the tremor assessment, and the rules of the scores.</summary>
+    /// <summary>The assessment list, the reaching and the tremor assessment, and the rules of the scores.</summary>
     public class AssessmentTests : EngineTest
     {
         const string Layout = "Canvas/Assessments/AssessmentsLayout";

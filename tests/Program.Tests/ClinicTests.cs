@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 5 to 10 (log in, register, log out, patients, patient information, navigation) and the server calls under them.</summary>
+    /// <summary>Log in, register, log out, patients, patient information, navigation and the server calls under them.</summary>
     public class ClinicTests : EngineTest
     {
         private const string Key = "ENCRYPTION_KEY_PLACEHOLDER";

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 3, 4 and 11: sensor status, connection monitor, device initialization.</summary>
+    /// <summary>Sensor status, connection monitor, device initialization.</summary>
     public class DeviceTests : EngineTest
     {
         private static readonly Color Red = new Color32(186, 26, 26, 255), Grey = new Color32(86, 96, 102, 255);
@@ -141,7 +141,7 @@ namespace Tests
     {
     }
 
-    /// <summary>Job 2: the device link over the real UDP ports, with the controller stand-in's device in-process.</summary>
+    /// <summary>The device link over the real UDP ports, with the controller stand-in's device in-process.</summary>
     [Collection("DeviceLink")]
     public class DeviceLinkTests : EngineTest
     {

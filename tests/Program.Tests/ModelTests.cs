@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 20 to 23: the plain model and signal code a caller uses directly.</summary>
+    /// <summary>The plain model and signal code a caller uses directly.</summary>
     public class ModelTests : EngineTest
     {
         [Fact]

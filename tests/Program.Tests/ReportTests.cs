@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 15 to 17 (reports list, report view, PDF export) and the rules under them.</summary>
+    /// <summary>Reports list, report view, PDF export and the rules under them.</summary>
     public class ReportTests : EngineTest
     {
         private const string Panel = "Canvas/Report/";

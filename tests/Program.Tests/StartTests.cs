@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1, 18 and 19: start, settings and status cards, clear input.</summary>
+    /// <summary>Start, settings and status cards, clear input.</summary>
     public class StartTests : EngineTest
     {
         [Fact]
