@@ -93,13 +93,13 @@ namespace Assessmnets.Tremor
 		public void OpenROM()
 		{
 			_setupImage.SetActive(false);
-			MovementSettings _movementSettings = new MovementSettings(
+			MovementSettings movementSettings = new MovementSettings(
 				DeviceMode.PadUnimanual,
 				LocationPointer.dataToMatlab.selectedArm,
 				MovementDirection.BothDirections,
 				JointType.None
 			);
-			LocationPointer.dataToMatlab.SetMovement(_movementSettings);
+			LocationPointer.dataToMatlab.SetMovement(movementSettings);
 			_romSet.GetComponent<RangeOfMotionSetter>().SetupObject(ExitTremor, CloseROM);
 			_romSet.SetActive(true);
 		}
