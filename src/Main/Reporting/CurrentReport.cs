@@ -469,11 +469,9 @@ namespace Main.Reporting
             for (int i = 0; i < 4; ++i) dataForCharts.Add(new List<Data>());
 
             // Sessions arrive in chronological order (oldest to newest)
-            List<List<float>> sessionsScores = report.scoresReaching.ToList();
-
-            for (int sessionIdx = 0; sessionIdx < sessionsScores.Count; sessionIdx++)
+            for (int sessionIdx = 0; sessionIdx < report.scoresReaching.Count; sessionIdx++)
             {
-                List<float> sessionScores = sessionsScores[sessionIdx];
+                List<float> sessionScores = report.scoresReaching[sessionIdx];
 
                 // Sanity check for sessionScores length
                 if (sessionScores.Count < (parameterIndex + 1) + (24))
@@ -734,7 +732,7 @@ namespace Main.Reporting
             // Ensure the calculated index is valid
             if (realTremorDateIndex < 0 || realTremorDateIndex >= report.scoresTremor.Count)
             {
-                Debug.LogError($"ShowTremorReport: Invalid index calculated for scoresTremor: {realTremorDateIndex}. Dropdown value: {realTremorDateIndex}, scoresTremor count: {report.scoresTremor.Count}.");
+                Debug.LogError($"ShowTremorReport: Invalid dropdown index for scoresTremor: {realTremorDateIndex}, scoresTremor count: {report.scoresTremor.Count}.");
                 return; // Prevent further errors
             }
 
